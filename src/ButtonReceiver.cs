@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonReceiver : MonoBehaviour {
+
+	public GameObject msgReceiver;
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ObjOffset : MonoBehaviour{
+	
+	public Vector3 objOffset;
+
+}

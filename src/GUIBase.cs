@@ -314,8 +314,10 @@ public class GUIBase : MonoBehaviour {
 			Application.OpenURL("http://www.playonloop.com/");
 			break;
 		case "FBConnectBtn":
+			FBManager.Connect(GetDialog(GUISettings.DialogId.Facebook));
 			break;
 		case "FacebookDisconnectBtn":			
+			FBManager.LogOut(GetDialog(GUISettings.DialogId.Facebook));
 			break;
 		case "FBDlgExitBtn":
 			CloseDialog(GUISettings.DialogId.Facebook);

@@ -252,7 +252,7 @@ public class GUIHome : GUIBase
 		}
 		
 
-		if (state == StateId.SwapItems && lvlMgr.swapJewel1.state == CubeScript.CubeState.Idle && lvlMgr.swapJewel1.state == CubeScript.CubeState.Idle)
+		if (state == StateId.SwapItems && lvlMgr.swapJewel1.state == GameConsts.JewelStates.Idle && lvlMgr.swapJewel1.state == GameConsts.JewelStates.Idle)
 		{
 			state = StateId.UpdatingGrid;
 		}
@@ -562,6 +562,13 @@ public class GUIHome : GUIBase
 	{
 		bool used = false;
 		
+		// In tutorial mode the presses go to the tutorial, which waits for the one it asks for.
+		if(tutorialMode)
+		{
+			TutorialOnButtonPressed(name);
+			return;
+		}
+		
 		switch(name)
 		{
 		case "HomeBtn":
@@ -594,9 +601,8 @@ public class GUIHome : GUIBase
 			}
 			else //Not Move
 			{
-				// Random.Range with int arguments excludes the upper bound, so the last clip in
-				// noMoveAudio is never chosen.
-				AudioManager.Instance.PlayClip(noMoveAudio[Random.Range(0, noMoveAudio.Length-1)]);
+				// Random.Range with int arguments excludes the upper bound, so any clip may play.
+				AudioManager.Instance.PlayClip(noMoveAudio[Random.Range(0, noMoveAudio.Length)]);
 				if(srNotePool != null)
 					srNotePool.ShowNote("No possible moves!");
 			}
@@ -815,7 +821,7 @@ public class GUIHome : GUIBase
 		//update items to correct position
 		lvlMgr.SwapObjects(selection, moveSelection);
 		
-		while(lvlMgr.swapJewel1.state != CubeScript.CubeState.Idle && lvlMgr.swapJewel1.state != CubeScript.CubeState.Idle)
+		while(lvlMgr.swapJewel1.state != GameConsts.JewelStates.Idle && lvlMgr.swapJewel1.state != GameConsts.JewelStates.Idle)
 			yield return new WaitForSeconds(0.1f);
 		
 		while(lvlMgr.CheckFinishedMove())
@@ -1519,7 +1525,7 @@ public class GUIHome : GUIBase
 			else //Not Move
 			{
 				tutorialStep = 4;
-				AudioManager.Instance.PlayClip(noMoveAudio[Random.Range(0, noMoveAudio.Length-1)]);
+				AudioManager.Instance.PlayClip(noMoveAudio[Random.Range(0, noMoveAudio.Length)]);
 				if(srNotePool != null)
 					srNotePool.ShowNote("No possible moves!");
 			}

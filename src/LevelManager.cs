@@ -240,6 +240,7 @@ public class LevelManager : MonoBehaviour {
     public GameObject GetItem(int id)
     {
         // Throws KeyNotFoundException for an id not listed in this level's items.
+        lastId = id;
         return itemsPoolDictionary[id].GetPooledObject();
     }
 

@@ -39,10 +39,11 @@ public class Tutorial : MonoBehaviour
 		switch(step)
 		{
 			case 0:
-				// Find returns only active objects, so step 0 throws if MenuButton is already
-				// hidden.
+				// Find returns only active objects, so MenuButton is not found once it is hidden,
+				// as it is when going back to step 0.
 				GameObject mrButton = GameObject.Find("MenuButton");
-				mrButton.SetActive(false);
+				if(mrButton != null)
+					mrButton.SetActive(false);
 				MelbeVik.AdManager.HideBanner();
 				goCurrentStep = transform.FindChild("Step0").gameObject;
 				break;

@@ -1,0 +1,145 @@
+using UnityEngine;
+using MelbeVik;
+
+/// <summary>
+/// The Loader scene (what lives across scenes) and the Home scene: GUIMain with its GUI camera,
+/// buttons and dialogs, and the leaderboard.
+/// </summary>
+public static partial class Scenes {
+	
+	const string Gui = "GUIMain/GUICamera/";
+	
+	public static void Loader() {
+		
+		Make.Obj("StartUp", typeof(StartUp));
+		Make.Obj("AudioManager", typeof(AudioManager));
+		Make.Obj("FBManager", typeof(FBManager));
+		Make.Obj("AdManager", typeof(AdManager));
+		Make.Obj("GameMusic", typeof(AudioSource), typeof(GameMusicScript));
+	}
+	
+	public static void Home() {
+		
+		Make.Obj("StartUp", typeof(StartUp));
+		Make.Add<GameMusicManagerScript>("GameMusicManager").NewMusic = Make.Clip("HomeMusic");
+		
+		Camera cam = Make.Add<Camera>(Gui.TrimEnd('/'));
+		cam.orthographic = true;
+		cam.orthographicSize = 5f;
+		cam.cullingMask = 1 << 5;
+		cam.transform.localPosition = new Vector3(0f, 0f, -10f);
+		
+		// Screen 480 x 800 shows x -3..3, y -5..5; GUIBase puts the buttons at z 16.
+		var buttons = new (string name, float x, float y)[] {
+			("PlayBtn", 0f, -1f), ("FBConnectBtn", -1.2f, -2.6f), ("FacebookDisconnectBtn", 1.2f, -2.6f),
+			("SettingsBtn", -2.4f, -4.2f), ("CreditsBtn", -1.2f, -4.2f), ("RateGameBtn", 0f, -4.2f),
+			("MoreGameBtn", 1.2f, -4.2f), ("AdFreeBtn", 2.4f, -4.2f),
+		};
+		foreach (var b in buttons) {
+			Make.Button(Gui + "Buttons/" + b.name, b.x, b.y, b.name == "PlayBtn" ? 2f : 1f);
+		}
+		
+		TopList();
+		
+		GameObject settings = Dialog("SettingsDlg", "MusicsBtn", "AudioBtn", "AdFreeBtn", "SettingsExitBtn");
+		foreach (string b in new[] { "MusicsBtn", "AudioBtn" }) {
+			Make.Obj(Gui + "SettingsDlg/Dlg/" + b + "/Disable");
+			Make.Text(Gui + "SettingsDlg/Dlg/" + b + "/Txt");
+		}
+		settings.AddComponent<SettingsDlg>();
+		
+		GameObject credits = Dialog("CreditsDlg", "LandOfPeaceBtn", "CCByLicenseBtn", "PlayOnLoopBtn", "CreditsExitBtn");
+		credits.AddComponent<CreditsDlg>().goVersion = Make.Text(Gui + "CreditsDlg/Dlg/Version").gameObject;
+		
+		// FBDlg.SetState shows one panel at a time.
+		string d = Gui + "FBDlg/Dlg/";
+		FBDlg fb = Dialog("FBDlg", "FBDlgExitBtn").AddComponent<FBDlg>();
+		fb.goExitBtn = Make.Obj(d + "FBDlgExitBtn");
+		fb.goConnecting = Make.Text(d + "Connecting", "Connecting to Facebook...").gameObject;
+		fb.goSuccessConnect = Make.Text(d + "SuccessConnect", "Connected to Facebook").gameObject;
+		fb.goLoginFailed = Make.Text(d + "LoginFailed", "Facebook login failed").gameObject;
+		fb.goDisconnecting = Make.Text(d + "Disconnecting", "Disconnecting...").gameObject;
+		fb.goDisconnected = Make.Text(d + "Disconnected", "Disconnected from Facebook").gameObject;
+		
+		// The buy controls (Active) or the progress and results (Processing).
+		d = Gui + "BuyAdFreeDlg/Dlg/";
+		BuyAdFreeDlg ad = Dialog("BuyAdFreeDlg", "Active/BuyStoreAdFreeBtn", "Active/BuyRestoreAdFreeBtn",
+			"Processing/BuyAdFreeContinueBtn", "BuyAdFreeExitBtn").AddComponent<BuyAdFreeDlg>();
+		ad.goActive = Make.Obj(d + "Active");
+		ad.goPrice = Make.Text(d + "Active/Price").gameObject;
+		ad.goProcessing = Make.Obj(d + "Processing");
+		ad.goNote = Make.Text(d + "Processing/Note").gameObject;
+		ad.goConnecting = Make.Obj(d + "Processing/Connecting");
+		ad.goAdFreeIcon = Make.Obj(d + "Processing/AdFreeIcon");
+		ad.goContinueBtn = Make.Obj(d + "Processing/BuyAdFreeContinueBtn");
+		// Hidden on every open and never shown again: restoring is BuyRestoreAdFreeBtn's.
+		ad.goRestorePurchaseBtn = Make.Obj(d + "Processing/RestorePurchaseBtn");
+		ad.acSuccess = Make.Clip("Success");
+		
+		GameObject loading = Dialog("LoadingDlg");
+		Make.Text(Gui + "LoadingDlg/Dlg/Txt", "Loading...");
+		
+		GUIMain gui = Make.Add<GUIMain>("GUIMain");
+		gui.guiCamera = cam;
+		gui.uiLayerMask = 1 << 5;
+		gui.btnAudio = Make.Clip("Button");
+		gui.goDialogs = new[] { loading, Make.Obj(Gui + "FBDlg"), ad.gameObject, credits, settings };
+		gui.goFBConnectBtn = Make.Obj(Gui + "Buttons/FBConnectBtn");
+	}
+	
+	/// <summary>
+	/// The leaderboard: a sign-in panel, or the player's total over a pool of HighScoreItem rows
+	/// (FBManager stacks them from y 0.7 down).
+	/// </summary>
+	static void TopList() {
+		
+		GameObject row = Make.Obj("HighScoreItem");
+		var cells = new (string name, float x)[] { ("Rank", -2f), ("Name", -1.4f), ("Score", 1.8f) };
+		foreach (var c in cells) {
+			Make.Text("HighScoreItem/" + c.name).transform.localPosition = new Vector3(c.x, 0f, 0f);
+		}
+		row.AddComponent<HighScoreItem>();
+		row.SetActive(false);
+		
+		string t = Gui + "TopList/";
+		ObjectPooler pool = Make.Add<ObjectPooler>(t + "Scores/Pool");
+		pool.pooledObject = row;
+		pool.pooledAmount = 5;
+		pool.willGrow = true;
+		Make.Text(t + "Scores/TotalScore").transform.localPosition = new Vector3(0f, 1.3f, 0f);
+		Make.Text(t + "Login", "Connect to Facebook to see the top list");
+		
+		TopList tl = Make.Add<TopList>(t.TrimEnd('/'));
+		tl.transform.localPosition = new Vector3(0f, 2.5f, 16f);
+		tl.goActivate = Make.Obj(t + "Scores");
+		tl.goDeactivate = Make.Obj(t + "Login");
+		tl.goTopListPool = pool.gameObject;
+		tl.goTotalScore = Make.Obj(t + "Scores/TotalScore");
+	}
+	
+	/// <summary>
+	/// A dialog under the GUI camera, hidden: a blocker over the screen behind its Dlg panel, which
+	/// slides in from the top with the given buttons laid out down the middle (exit buttons at the
+	/// top right). GUIBase sets its z from GUISettings.
+	/// </summary>
+	static GameObject Dialog(string name, params string[] buttons) {
+		
+		string path = Gui + name;
+		GameObject go = Make.Obj(path);
+		Make.Button(path + "/Blocker", 0f, 0f, 6f, 10f, "BtnBlocker").transform.localPosition = new Vector3(0f, 0f, 0.5f);
+		
+		float y = 1.5f;
+		foreach (string b in buttons) {
+			bool exit = b.EndsWith("ExitBtn");
+			Make.Button(path + "/Dlg/" + b, exit ? 2.2f : 0f, exit ? 3.5f : y, exit ? 1f : 3f, exit ? 1f : 0.8f);
+			y -= exit ? 0f : 1.2f;
+		}
+		
+		DialogSlide ds = go.AddComponent<DialogSlide>();
+		ds.goObjToMove = Make.Obj(path + "/Dlg");
+		ds.startPos = new Vector3(0f, 10f, 0f);
+		ds.endPos = Vector3.zero;
+		go.SetActive(false);
+		return go;
+	}
+}

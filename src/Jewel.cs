@@ -74,6 +74,9 @@ public class Jewel : MonoBehaviour
 		{
 			return;
 		}
+		// Vector3 equality is approximate: land exactly, as the grid maps positions to cells by
+		// truncation.
+		transform.position = targetPos;
 		
 		if(state == GameConsts.JewelStates.Collect)
 		{

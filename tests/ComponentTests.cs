@@ -95,9 +95,9 @@ public class ComponentTests {
 		Assert.Single(toGui.got);
 		Assert.Equal(2f, list.position.y, 3);
 		
-		// Dragged past scrollMax, the list eases back to it.
+		// Dragged to 6, past scrollMax, the list eases back to it from the release on.
 		Drag(240f, 240f, 0f, 320f);
-		Assert.Equal(6f, list.position.y, 1);
+		Assert.InRange(list.position.y, 5.5f, 6f);
 		Wait(1f);
 		Assert.Equal(5f, list.position.y, 3);
 	}
@@ -194,9 +194,10 @@ public class ComponentTests {
 			Make.Add<VerticalSmoothScroll>("Scroller").goMoveGroup = group.gameObject;
 		});
 		
-		// Half a unit up with the finger, then it coasts on and stops between the limits.
+		// Half a unit up with the finger (and the release's first coast step), then it coasts on
+		// and stops between the limits.
 		Drag(240f, 400f, 0f, 40f);
-		Assert.Equal(-9.5f, group.position.y, 3);
+		Assert.InRange(group.position.y, -9.5f, -9.4f);
 		Wait(3f);
 		float y = group.position.y;
 		Assert.InRange(y, -9f, -7f);

@@ -12,23 +12,32 @@ public class MapTests {
 	
 	static float CamZ => Game.Find("MainCamera").transform.position.z;
 	
-	/// <summary>Starts on the Map; with a setup, saves the player it made and starts again.</summary>
+	/// <summary>
+	/// Starts at Home (after a setup, saves the player it made and starts again) and plays into the
+	/// Map: its first visit.
+	/// </summary>
 	static string Start(Action<PlayerData> setup = null) {
 		
-		string dir = TestGame.Start("Map");
+		string dir = TestGame.Start("Home");
 		if (setup != null) {
 			setup(P);
 			GameManager.Instance.Save();
-			TestGame.Start("Map", dir);
+			TestGame.Start("Home", dir);
 		}
+		TestGame.Run("tap PlayBtn", "wait 1");
 		return dir;
 	}
 	
 	/// <summary>The player as saved, read by a fresh start.</summary>
 	static PlayerData Saved(string dir) {
 		
-		TestGame.Start("Map", dir);
+		TestGame.Start("Home", dir);
 		return P;
+	}
+	
+	/// <summary>Home and back to the Map: the next visit.</summary>
+	static string Revisit() {
+		return TestGame.Run("back", "wait 1", "tap PlayBtn", "wait 1");
 	}
 	
 	static bool Lit(string star) {
@@ -41,18 +50,18 @@ public class MapTests {
 		Start(p => { p.SetLevelScore(1, 3, 3000); p.SetLevelScore(2, 1, 900); });
 		
 		Assert.Equal("Map", Application.loadedLevelName);
-		Assert.True(Lit("MapLevel1/Active/Star3"));
-		Assert.True(Lit("MapLevel2/Active/Star1"));
-		Assert.False(Lit("MapLevel2/Active/Star2"));
+		Assert.True(Lit("Map/MapLevel1/Active/Star3"));
+		Assert.True(Lit("Map/MapLevel2/Active/Star1"));
+		Assert.False(Lit("Map/MapLevel2/Active/Star2"));
 		Assert.Equal(Game.Find("MapLevel3").transform.position.z, CamZ);
 		
 		// The next level opens, unplayed; a later one is locked.
-		Assert.True(TestGame.Active("MapLevel4/Deactive"));
+		Assert.True(TestGame.Active("Map/MapLevel4/Deactive"));
 		TestGame.Run("tap MapLevel4", "wait 1");
 		Assert.False(TestGame.Active("LevelIntroDlg"));
-		Assert.True(TestGame.Active("MapLevel3/Deactive"));
+		Assert.True(TestGame.Active("Map/MapLevel3/Deactive"));
 		TestGame.Run("tap MapLevel3", "wait 1");
-		Assert.Equal("Level 3", TestGame.Text("LevelIntroDlg/Dlg/Header"));
+		Assert.Equal("Level 3", TestGame.Text(Gui + "LevelIntroDlg/Dlg/Header"));
 	}
 	
 	[Fact]
@@ -106,7 +115,7 @@ public class MapTests {
 		
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.True(TestGame.Active("BuyLivesDlg"));
-		Assert.StartsWith("You have no lives left", TestGame.Text("BuyLivesDlg/Dlg/Info1/HeaderTxt"));
+		Assert.StartsWith("You have no lives left", TestGame.Text(Gui + "BuyLivesDlg/Dlg/Info1/HeaderTxt"));
 	}
 	
 	[Fact]
@@ -172,7 +181,7 @@ public class MapTests {
 		
 		// One diamond short of a life: the diamond shop instead.
 		P.DecreaseLives();
-		TestGame.Run("wait 1", "tap LivePlusBtn", "wait 1", "tap BuyLivesBtn", "wait 1");
+		TestGame.Run("tap PlayBtn", "wait 1", "tap LivePlusBtn", "wait 1", "tap BuyLivesBtn", "wait 1");
 		Assert.Equal(4, P.Lives);
 		Assert.True(TestGame.Active("BuyDiamondsDlg"));
 	}
@@ -215,11 +224,6 @@ public class MapTests {
 		Assert.Equal(270, Saved(dir).Diamonds);
 	}
 	
-	/// <summary>Home and back to the Map: the next visit.</summary>
-	static string Revisit() {
-		return TestGame.Run("back", "wait 1", "tap PlayBtn", "wait 1");
-	}
-	
 	[Fact]
 	public void RateDialogOpensOnEveryFifthVisitPastLevel10() {
 		
@@ -256,7 +260,8 @@ public class MapTests {
 	public void OtherVisitsAskForAnInterstitialButNotOnceAdFree() {
 		
 		// One interstitial in two minutes at most.
-		Start();
+		TestGame.Start("Home");
+		Assert.Contains("Chartboost: showInterstitial", TestGame.Run("tap PlayBtn", "wait 1"));
 		Assert.DoesNotContain("showInterstitial", Revisit());
 		TestGame.Run("wait 120");
 		Assert.Contains("Chartboost: showInterstitial", Revisit());

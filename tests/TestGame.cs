@@ -15,6 +15,14 @@ public static class TestGame {
 		dir ??= Directory.CreateTempSubdirectory("game").FullName;
 		typeof(GameManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
 			.First(f => f.FieldType == typeof(GameManager)).SetValue(null, null);
+		// Nor does a new process keep the sign-in state, or the old objects' sign-in and billing listeners.
+		foreach (FieldInfo f in typeof(FBManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Concat(typeof(OpenIABEventManager).GetFields())) {
+			f.SetValue(null, f.FieldType == typeof(bool) ? false : null);
+		}
+		SPFacebook.instance.Logout();
+		SPFacebook.instance.appScores.Clear();
+		((System.Collections.IDictionary)typeof(SPFacebook).GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic)
+			.GetValue(SPFacebook.instance)).Clear();
 		Capture(() => Game.Start(scene, dir));
 		return dir;
 	}

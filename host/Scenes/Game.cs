@@ -22,7 +22,7 @@ public static partial class Scenes {
 		Make.Add<GameMusicManagerScript>("GameMusicManager").NewMusic = Make.Clip("GameTrack");
 		
 		// Prefabs: active children of an inactive holder, so copies come out active as in Unity.
-		GameObject line = Make.Obj("Prefabs/SliderLine", typeof(SpriteRenderer));
+		GameObject line = Make.Obj("Prefabs/SliderLine");
 		GameObject box = Make.Obj("Prefabs/PossibleMove");
 		box.layer = 10;
 		box.AddComponent<BoxCollider>().size = new Vector3(1.9f, 1.9f, 1.9f);
@@ -42,7 +42,6 @@ public static partial class Scenes {
 		
 		LevelManager lm = Make.Add<LevelManager>("LevelManager");
 		lm.goLevelLoader = loader.gameObject;
-		lm.levelXML = loader.levelXML;
 		lm.lmJewelery = 1 << 9;
 		lm.goItemsPool = new GameObject[GemIds.Length];
 		for (int i = 0; i < GemIds.Length; i++) {
@@ -109,14 +108,14 @@ public static partial class Scenes {
 		Make.Text(s + "Score/Txt").transform.localPosition = new Vector3(2.2f, 4.5f, 0f);
 		home.goTargets = new GameObject[4];
 		for (int t = 0; t < 4; t++) {
-			home.goTargets[t] = Make.Obj(s + "Goals/Target" + t, typeof(SpriteRenderer));
+			home.goTargets[t] = Make.Obj(s + "Goals/Target" + t);
 			home.goTargets[t].transform.localPosition = new Vector3(-2.25f + 1.5f * t, 3.7f, 0f);
 			Make.Obj(s + "Goals/Target" + t + "/Icon", typeof(SpriteRenderer));
 			Make.Text(s + "Goals/Target" + t + "/Count").transform.localPosition = new Vector3(0.4f, 0f, 0f);
 		}
 		GameObject[] stars = new GameObject[3];
 		for (int t = 0; t < 3; t++) {
-			stars[t] = Make.Obj(s + "Stars/Star" + (t + 1), typeof(SpriteRenderer));
+			stars[t] = Make.Obj(s + "Stars/Star" + (t + 1));
 			stars[t].transform.localPosition = new Vector3(1.6f + 0.5f * t, 4f, 0f);
 			stars[t].SetActive(false);
 		}
@@ -126,9 +125,9 @@ public static partial class Scenes {
 		
 		// The bottom row: menu on the left, the select, next and confirm groups, auto-play on the right.
 		var buttons = new (string path, float x, float w)[] {
-			("MenuButton", -2.4f, 0.8f), ("SelectGroup/SelectButton", 0f, 2f),
-			("NextGroup/CancelNext", -0.8f, 1.4f), ("NextGroup/NextButton", 0.8f, 1.4f),
-			("ConfirmGroup/CancelConfirm", -0.8f, 1.4f), ("ConfirmGroup/ConfirmButton", 0.8f, 1.4f),
+			("MenuButton", -2.4f, 0.8f), ("SelectGroup/SelectButton", 0f, 0.8f),
+			("NextGroup/CancelNext", -1.1f, 1.2f), ("NextGroup/NextButton", 1.1f, 1.2f),
+			("ConfirmGroup/CancelConfirm", -1.1f, 1.2f), ("ConfirmGroup/ConfirmButton", 1.1f, 1.2f),
 			("AutoPlay/AutoPlayBtn", 2.4f, 1f),
 		};
 		foreach (var b in buttons) {
@@ -156,9 +155,9 @@ public static partial class Scenes {
 			var sl = sliders[i];
 			tr[i] = Make.Button(Btns + "Sliders/" + sl.name, sl.x, sl.y, sl.w, sl.h, "UISlider").transform;
 			tr[i].gameObject.AddComponent<SpriteRenderer>().sprite = bar;
-			knobs[i] = Make.Obj(Btns + "Sliders/Select" + "XYZ"[i], typeof(SpriteRenderer)).transform;
+			knobs[i] = Make.Obj(Btns + "Sliders/Select" + "XYZ"[i]).transform;
 			knobs[i].localPosition = tr[i].localPosition;
-			moves[i] = Make.Obj(Btns + "MoveSliders/Move" + "XYZ"[i], typeof(SpriteRenderer)).transform;
+			moves[i] = Make.Obj(Btns + "MoveSliders/Move" + "XYZ"[i]).transform;
 			moves[i].localPosition = tr[i].localPosition;
 		}
 		home.goSliders = Make.Obj(Btns + "Sliders");
@@ -263,10 +262,10 @@ public static partial class Scenes {
 		Make.Text(d + "ScoreTxt").transform.localPosition = new Vector3(0f, 2.2f, 0f);
 		GameObject[] stars = new GameObject[3];
 		for (int t = 0; t < 3; t++) {
-			stars[t] = Make.Obj(d + "Stars/Star" + (t + 1), typeof(SpriteRenderer));
+			stars[t] = Make.Obj(d + "Stars/Star" + (t + 1));
 			stars[t].transform.localPosition = new Vector3(-1f + t, 2.8f, 0f);
 			SparkleStar sparkle = stars[t].AddComponent<SparkleStar>();
-			sparkle.trSprite = sparkle.trScaledObj = Make.Obj(d + "Stars/Star" + (t + 1) + "/Sparkle", typeof(SpriteRenderer)).transform;
+			sparkle.trSprite = sparkle.trScaledObj = Make.Obj(d + "Stars/Star" + (t + 1) + "/Sparkle").transform;
 			sparkle.scaleStart = new Vector3(0.2f, 0.2f, 1f);
 			sparkle.scaleEnd = Vector3.one;
 			sparkle.sparkleArea = new Rect(-0.3f, -0.3f, 0.3f, 0.3f);

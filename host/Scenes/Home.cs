@@ -7,7 +7,8 @@ using MelbeVik;
 /// </summary>
 public static partial class Scenes {
 	
-	const string Gui = "GUIMain/GUICamera/";
+	const string HomeGui = "GUIMain/GUICamera";
+	const string Gui = HomeGui + "/";
 	
 	public static void Loader() {
 		
@@ -15,7 +16,8 @@ public static partial class Scenes {
 		Make.Obj("AudioManager", typeof(AudioManager));
 		Make.Obj("FBManager", typeof(FBManager));
 		Make.Obj("AdManager", typeof(AdManager));
-		Make.Obj("GameMusic", typeof(AudioSource), typeof(GameMusicScript));
+		Make.Add<AudioSource>("GameMusic").loop = true;
+		Make.Obj("GameMusic", typeof(GameMusicScript));
 	}
 	
 	public static void Home() {
@@ -41,19 +43,14 @@ public static partial class Scenes {
 		
 		TopList();
 		
-		GameObject settings = Dialog("SettingsDlg", "MusicsBtn", "AudioBtn", "AdFreeBtn", "SettingsExitBtn");
-		foreach (string b in new[] { "MusicsBtn", "AudioBtn" }) {
-			Make.Obj(Gui + "SettingsDlg/Dlg/" + b + "/Disable");
-			Make.Text(Gui + "SettingsDlg/Dlg/" + b + "/Txt");
-		}
-		settings.AddComponent<SettingsDlg>();
+		GameObject settings = SettingsDlg(HomeGui);
 		
-		GameObject credits = Dialog("CreditsDlg", "LandOfPeaceBtn", "CCByLicenseBtn", "PlayOnLoopBtn", "CreditsExitBtn");
+		GameObject credits = SlideDialog(HomeGui, "CreditsDlg", "LandOfPeaceBtn", "CCByLicenseBtn", "PlayOnLoopBtn", "CreditsExitBtn");
 		credits.AddComponent<CreditsDlg>().goVersion = Make.Text(Gui + "CreditsDlg/Dlg/Version").gameObject;
 		
 		// FBDlg.SetState shows one panel at a time.
 		string d = Gui + "FBDlg/Dlg/";
-		FBDlg fb = Dialog("FBDlg", "FBDlgExitBtn").AddComponent<FBDlg>();
+		FBDlg fb = SlideDialog(HomeGui, "FBDlg", "FBDlgExitBtn").AddComponent<FBDlg>();
 		fb.goExitBtn = Make.Obj(d + "FBDlgExitBtn");
 		fb.goConnecting = Make.Text(d + "Connecting", "Connecting to Facebook...").gameObject;
 		fb.goSuccessConnect = Make.Text(d + "SuccessConnect", "Connected to Facebook").gameObject;
@@ -63,7 +60,7 @@ public static partial class Scenes {
 		
 		// The buy controls (Active) or the progress and results (Processing).
 		d = Gui + "BuyAdFreeDlg/Dlg/";
-		BuyAdFreeDlg ad = Dialog("BuyAdFreeDlg", "Active/BuyStoreAdFreeBtn", "Active/BuyRestoreAdFreeBtn",
+		BuyAdFreeDlg ad = SlideDialog(HomeGui, "BuyAdFreeDlg", "Active/BuyStoreAdFreeBtn", "Active/BuyRestoreAdFreeBtn",
 			"Processing/BuyAdFreeContinueBtn", "BuyAdFreeExitBtn").AddComponent<BuyAdFreeDlg>();
 		ad.goActive = Make.Obj(d + "Active");
 		ad.goPrice = Make.Text(d + "Active/Price").gameObject;
@@ -76,8 +73,7 @@ public static partial class Scenes {
 		ad.goRestorePurchaseBtn = Make.Obj(d + "Processing/RestorePurchaseBtn");
 		ad.acSuccess = Make.Clip("Success");
 		
-		GameObject loading = Dialog("LoadingDlg");
-		Make.Text(Gui + "LoadingDlg/Dlg/Txt", "Loading...");
+		GameObject loading = LoadingDlg(HomeGui);
 		
 		GUIMain gui = Make.Add<GUIMain>("GUIMain");
 		gui.guiCamera = cam;
@@ -115,31 +111,5 @@ public static partial class Scenes {
 		tl.goDeactivate = Make.Obj(t + "Login");
 		tl.goTopListPool = pool.gameObject;
 		tl.goTotalScore = Make.Obj(t + "Scores/TotalScore");
-	}
-	
-	/// <summary>
-	/// A dialog under the GUI camera, hidden: a blocker over the screen behind its Dlg panel, which
-	/// slides in from the top with the given buttons laid out down the middle (exit buttons at the
-	/// top right). GUIBase sets its z from GUISettings.
-	/// </summary>
-	static GameObject Dialog(string name, params string[] buttons) {
-		
-		string path = Gui + name;
-		GameObject go = Make.Obj(path);
-		Make.Button(path + "/Blocker", 0f, 0f, 6f, 10f, "BtnBlocker").transform.localPosition = new Vector3(0f, 0f, 0.5f);
-		
-		float y = 1.5f;
-		foreach (string b in buttons) {
-			bool exit = b.EndsWith("ExitBtn");
-			Make.Button(path + "/Dlg/" + b, exit ? 2.2f : 0f, exit ? 3.5f : y, exit ? 1f : 3f, exit ? 1f : 0.8f);
-			y -= exit ? 0f : 1.2f;
-		}
-		
-		DialogSlide ds = go.AddComponent<DialogSlide>();
-		ds.goObjToMove = Make.Obj(path + "/Dlg");
-		ds.startPos = new Vector3(0f, 10f, 0f);
-		ds.endPos = Vector3.zero;
-		go.SetActive(false);
-		return go;
 	}
 }

@@ -54,8 +54,7 @@ public static partial class Scenes {
 		Make.Add<JewelObjects>("Jewels").goItems = Gems("Jewels/Prefabs");
 		Make.Add<LevelLoader>("LevelLoader").levelXML = LevelFiles();
 		
-		string g = MapGui + "/";
-		Make.Button(g + "Buttons/MenuBtn", -2.4f, -4.4f);
+		Make.Button(MapGui + "/Buttons/MenuBtn", -2.4f, -4.4f);
 		
 		GUIMap map = Make.Add<GUIMap>("GUIMap");
 		map.guiCamera = gui;

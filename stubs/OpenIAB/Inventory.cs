@@ -1,13 +1,16 @@
-// Stand-in for the OpenIAB billing plug-in's results: an empty inventory, and a purchase that a
-// test can make itself (and leave in an inventory it raises, as a paid purchase not yet consumed).
+// Stand-in for the OpenIAB billing plug-in's results: the store answers an empty inventory; a test
+// may fill one (purchases) or make a purchase itself.
 using System.Collections.Generic;
 
 namespace OnePF
 {
 	public class Inventory
 	{
-		public readonly List<Purchase> purchases = new List<Purchase>();
+		public List<Purchase> purchases = new List<Purchase>();
 
+		/// <summary>
+		/// There are no prices here.
+		/// </summary>
 		public SkuDetails GetSkuDetails(string sku)
 		{
 			return null;

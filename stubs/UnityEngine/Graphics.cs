@@ -69,6 +69,32 @@ namespace UnityEngine
 			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
 			return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
 		}
+
+		public RenderTexture targetTexture { get; set; }
+
+		/// <summary>
+		/// Renders now (nothing is drawn): each enabled image effect on the camera's object gets
+		/// OnRenderImage with the picture so far, the last one writing into targetTexture.
+		/// </summary>
+		public void Render()
+		{
+			Type[] both = { typeof(RenderTexture), typeof(RenderTexture) };
+			List<System.Reflection.MethodInfo> calls = new List<System.Reflection.MethodInfo>();
+			List<MonoBehaviour> effects = new List<MonoBehaviour>();
+			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+			{
+				System.Reflection.MethodInfo m = mb.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, both, null);
+				if (mb.enabled && m != null) { effects.Add(mb); calls.Add(m); }
+			}
+			RenderTexture source = new RenderTexture(Screen.width, Screen.height, 24);
+			for (int i = 0; i < effects.Count; i++)
+			{
+				RenderTexture destination = i == effects.Count - 1 ? targetTexture : new RenderTexture(Screen.width, Screen.height, 24);
+				try { calls[i].Invoke(effects[i], new object[] { source, destination }); }
+				catch (System.Reflection.TargetInvocationException e) { Engine.LogException(e.InnerException ?? e); }
+				source = destination;
+			}
+		}
 	}
 
 	public class Renderer : Component
@@ -268,7 +294,12 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		public static void Blit(Texture source, RenderTexture dest) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
+
+		/// <summary>Sets source as the material's _MainTex; nothing is drawn.</summary>
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
+		{
+			if (mat != null) mat.mainTexture = source;
+		}
 	}
 
 	/// <summary>There are no animations: a trigger does nothing.</summary>

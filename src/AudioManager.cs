@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's sound effects. Made once in the Loader scene and kept across scenes; every
-/// clip is dropped while sound is off in the settings.
+/// Plays the game's sound effects through its AudioSource. Made once in the Loader scene and kept
+/// across scenes; every clip is dropped while sound is off in the settings.
 /// </summary>
 public class AudioManager : MonoBehaviour {
 	
@@ -11,22 +11,9 @@ public class AudioManager : MonoBehaviour {
 	// Clips that buttons pick by index
 	public AudioClip[] audioClips;
 	
-	private AudioSource source;
-	
 	void Awake() {
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
-		
-		source = GetComponent<AudioSource>();
-		if (source == null) {
-			source = gameObject.AddComponent<AudioSource>();
-		}
-	}
-	
-	void OnDestroy() {
-		if (Instance == this) {
-			Instance = null;
-		}
 	}
 	
 	private bool SoundOn() {
@@ -42,17 +29,11 @@ public class AudioManager : MonoBehaviour {
 		if (clip == null || !SoundOn()) {
 			return;
 		}
-		source.PlayOneShot(clip);
+		audio.PlayOneShot(clip);
 	}
 	
-	/// <summary>
-	/// An index outside audioClips plays nothing.
-	/// </summary>
 	public void PlayClip(int index) {
-		
-		if (audioClips != null && index >= 0 && index < audioClips.Length) {
-			PlayClip(audioClips[index]);
-		}
+		PlayClip(audioClips[index]);
 	}
 	
 	public void PlayClipAtPoint(AudioClip clip, Vector3 pos) {

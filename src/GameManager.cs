@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.IO;
 
 /// <summary>
@@ -50,40 +49,14 @@ public class GameManager {
 	}
 	
 	/// <summary>
-	/// A missing or unreadable file gives a new player rather than an error, so a broken save
-	/// never stops the game from starting.
+	/// A missing save file gives a new player.
 	/// </summary>
 	private void Load() {
-		
-		try {
-			gamePrefs = EasySerializer.DeserializeObjectFromFile(PrefsPath()) as GamePrefs;
-		}
-		catch (Exception e) {
-			Debug.LogWarning("GameManager Load failed: " + e.Message);
-			gamePrefs = null;
-		}
-		
-		if (gamePrefs == null) {
-			gamePrefs = new GamePrefs();
-		}
-		// Saves older than one of the parts get a fresh part instead of a null
-		if (gamePrefs.Player == null) {
-			gamePrefs.Player = new PlayerData();
-		}
-		if (gamePrefs.Settings == null) {
-			gamePrefs.Settings = new SettingsData();
-		}
+		gamePrefs = EasySerializer.DeserializeObjectFromFile(PrefsPath()) as GamePrefs ?? new GamePrefs();
 	}
 	
 	public void Save() {
-		
-		try {
-			Directory.CreateDirectory(Application.persistentDataPath);
-			EasySerializer.SerializeObjectToFile(gamePrefs, PrefsPath());
-		}
-		catch (Exception e) {
-			Debug.LogError("GameManager Save failed: " + e.Message);
-		}
+		EasySerializer.SerializeObjectToFile(gamePrefs, PrefsPath());
 	}
 	
 	/// <summary>

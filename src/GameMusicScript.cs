@@ -7,29 +7,14 @@ using UnityEngine;
 /// </summary>
 public class GameMusicScript : MonoBehaviour {
 	
-	private AudioSource source;
-	
 	void Awake() {
 		DontDestroyOnLoad(gameObject);
-		GetSource();
-	}
-	
-	// Scenes may hand over a track before this object has woken
-	private void GetSource() {
-		
-		if (source == null) {
-			source = GetComponent<AudioSource>();
-			if (source == null) {
-				source = gameObject.AddComponent<AudioSource>();
-			}
-		}
 	}
 	
 	public void ChangeAudioTrack(AudioClip clip) {
 		
-		GetSource();
-		source.clip = clip;
-		source.mute = !GameManager.Instance.gamePrefs.Settings.MusicOn;
-		source.Play();
+		audio.clip = clip;
+		audio.mute = !GameManager.Instance.gamePrefs.Settings.MusicOn;
+		audio.Play();
 	}
 }

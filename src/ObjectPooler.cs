@@ -22,14 +22,6 @@ public class ObjectPooler : MonoBehaviour
 		CreatePool();
 	}
 	
-	void OnDestroy()
-	{
-		if(pooledObjects != null)
-		{
-			pooledObjects.Clear();
-		}
-	}
-
 	void CreatePool()
 	{
 		if(pooledObjects != null)

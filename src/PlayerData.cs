@@ -63,11 +63,9 @@ public class PlayerData {
 		diamonds += count;
 	}
 	
-	/// <summary>
-	/// Never goes below zero; callers check the balance before spending.
-	/// </summary>
+	// Callers check the balance before spending
 	public void DecreaseDiamonds(int count) {
-		diamonds = Math.Max(0, diamonds - count);
+		diamonds -= count;
 	}
 	
 	#region Lives
@@ -129,12 +127,6 @@ public class PlayerData {
 		long now = DateTime.Now.Ticks;
 		long period = TimeSpan.FromMinutes(LifeMinutes).Ticks;
 		
-		// A clock turned back restarts the countdown instead of stalling it
-		if (now < livesTime) {
-			livesTime = now;
-			return;
-		}
-		
 		long gained = (now - livesTime) / period;
 		if (gained > 0) {
 			lives = (int)Math.Min(MaxLives, lives + gained);
@@ -154,7 +146,7 @@ public class PlayerData {
 		bestScore = 0;
 		stars = 0;
 		
-		if (level < 0 || level >= levelDone.Length || !levelDone[level]) {
+		if (level >= levelDone.Length || !levelDone[level]) {
 			return false;
 		}
 		
@@ -168,10 +160,6 @@ public class PlayerData {
 	/// new stars, each on its own.
 	/// </summary>
 	public void SetLevelScore(int level, int stars, int score) {
-		
-		if (level < 0) {
-			return;
-		}
 		
 		if (level >= levelDone.Length) {
 			Array.Resize(ref levelDone, level + 1);

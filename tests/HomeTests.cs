@@ -29,12 +29,13 @@ public class HomeTests : IDisposable {
 	}
 	
 	[Fact]
-	public void PlayLoadsTheMap() {
+	public void PlayLoadsTheMapAndTheMusicFollows() {
 		
 		TestGame.Start();
 		TestGame.Run("tap PlayBtn", "wait 1");
 		
 		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal("MapMusic", Music.clip.name);
 	}
 	
 	[Fact]
@@ -107,6 +108,19 @@ public class HomeTests : IDisposable {
 		
 		TestGame.Run("tap BuyAdFreeExitBtn", "wait 1");
 		Assert.False(TestGame.Active("BuyAdFreeDlg"));
+	}
+	
+	[Fact]
+	public void APaidAdFreePurchaseIsSavedAndHidesTheAdsForGood() {
+		
+		string dir = TestGame.Start();
+		TestGame.Run("tap AdFreeBtn", "wait 1");
+		string printed = TestGame.Capture(() => OpenIABEventManager.purchaseSucceededEvent(new OnePF.Purchase { Sku = "sku_ad_free" }));
+		Assert.Contains("AdMob: Hide", printed);
+		
+		TestGame.Start("Home", dir);
+		Assert.True(Player.AdFree);
+		Assert.DoesNotContain("showInterstitial", TestGame.Run("tap PlayBtn", "wait 1"));
 	}
 	
 	[Fact]

@@ -45,7 +45,7 @@ public static class TestGame {
 		return Game.Find(nameOrPath) != null;
 	}
 	
-	static string Capture(System.Action action) {
+	public static string Capture(System.Action action) {
 		
 		TextWriter old = System.Console.Out;
 		StringWriter sw = new StringWriter();

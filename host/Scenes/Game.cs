@@ -197,7 +197,7 @@ public static partial class Scenes {
 		home.goDialogs = new[] {
 			LoadingDlg(Hud), LevelIntroDlg(Hud), CompleteDlg(), FailDlg(), NoMovesDlg(),
 			SlideDialog(Hud, "QuitLevelDlg", "OkQuitLevelBtn", "CancelQuitLevelBtn", "QuitLevelExitBtn"),
-			MenuDlg(Hud, "SettingsBtn", "HomeBtn", "QuitLevelBtn"), SettingsDlg(Hud), BuyLivesDlg(Hud), BuyDiamondsDlg(Hud),
+			MenuDlg(Hud, "SettingsBtn", "HomeBtn", "QuitLevelBtn"), SettingsDlg(Hud), BuyLivesDlg(Hud), BuyDiamondsDlg(Hud), BuyAdFreeDlg(Hud),
 		};
 		// The back key closes these and leaves for the Map.
 		home.goDialogs[1].GetComponent<DialogSlide>().skeneEnd = true;

@@ -13,7 +13,7 @@ public static partial class Scenes {
 	public static void Loader() {
 		
 		Make.Obj("StartUp", typeof(StartUp));
-		Make.Obj("AudioManager", typeof(AudioManager));
+		Make.Obj("AudioManager", typeof(AudioSource), typeof(AudioManager));
 		Make.Obj("FBManager", typeof(FBManager));
 		Make.Obj("AdManager", typeof(AdManager));
 		Make.Add<AudioSource>("GameMusic").loop = true;
@@ -58,20 +58,7 @@ public static partial class Scenes {
 		fb.goDisconnecting = Make.Text(d + "Disconnecting", "Disconnecting...").gameObject;
 		fb.goDisconnected = Make.Text(d + "Disconnected", "Disconnected from Facebook").gameObject;
 		
-		// The buy controls (Active) or the progress and results (Processing).
-		d = Gui + "BuyAdFreeDlg/Dlg/";
-		BuyAdFreeDlg ad = SlideDialog(HomeGui, "BuyAdFreeDlg", "Active/BuyStoreAdFreeBtn", "Active/BuyRestoreAdFreeBtn",
-			"Processing/BuyAdFreeContinueBtn", "BuyAdFreeExitBtn").AddComponent<BuyAdFreeDlg>();
-		ad.goActive = Make.Obj(d + "Active");
-		ad.goPrice = Make.Text(d + "Active/Price").gameObject;
-		ad.goProcessing = Make.Obj(d + "Processing");
-		ad.goNote = Make.Text(d + "Processing/Note").gameObject;
-		ad.goConnecting = Make.Obj(d + "Processing/Connecting");
-		ad.goAdFreeIcon = Make.Obj(d + "Processing/AdFreeIcon");
-		ad.goContinueBtn = Make.Obj(d + "Processing/BuyAdFreeContinueBtn");
-		// Hidden on every open and never shown again: restoring is BuyRestoreAdFreeBtn's.
-		ad.goRestorePurchaseBtn = Make.Obj(d + "Processing/RestorePurchaseBtn");
-		ad.acSuccess = Make.Clip("Success");
+		GameObject ad = BuyAdFreeDlg(HomeGui);
 		
 		GameObject loading = LoadingDlg(HomeGui);
 		
@@ -79,7 +66,7 @@ public static partial class Scenes {
 		gui.guiCamera = cam;
 		gui.uiLayerMask = 1 << 5;
 		gui.btnAudio = Make.Clip("Button");
-		gui.goDialogs = new[] { loading, Make.Obj(Gui + "FBDlg"), ad.gameObject, credits, settings };
+		gui.goDialogs = new[] { loading, Make.Obj(Gui + "FBDlg"), ad, credits, settings };
 		gui.goFBConnectBtn = Make.Obj(Gui + "Buttons/FBConnectBtn");
 	}
 	
@@ -89,10 +76,13 @@ public static partial class Scenes {
 	/// </summary>
 	static void TopList() {
 		
+		// Small print, about 0.12 a character, so a name of up to 16 fits HighScoreItem's 2 units.
 		GameObject row = Make.Obj("HighScoreItem");
 		var cells = new (string name, float x)[] { ("Rank", -2f), ("Name", -1.4f), ("Score", 1.8f) };
 		foreach (var c in cells) {
-			Make.Text("HighScoreItem/" + c.name).transform.localPosition = new Vector3(c.x, 0f, 0f);
+			Transform tr = Make.Text("HighScoreItem/" + c.name).transform;
+			tr.localPosition = new Vector3(c.x, 0f, 0f);
+			tr.localScale = new Vector3(0.15f, 0.15f, 1f);
 		}
 		row.AddComponent<HighScoreItem>();
 		row.SetActive(false);

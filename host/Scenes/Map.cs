@@ -71,7 +71,7 @@ public static partial class Scenes {
 		map.goDialogs = new[] {
 			LoadingDlg(MapGui), MapLivesDlg(), LevelIntroDlg(MapGui), MapTutorialDlg(), BuyLivesDlg(MapGui), BuyDiamondsDlg(MapGui),
 			SlideDialog(MapGui, "RateDlg", "RateOkBtn", "RateNotNowBtn", "RateDontAskAgainBtn", "RateExitBtn"),
-			MenuDlg(MapGui, "SettingsBtn", "HomeBtn"), SettingsDlg(MapGui),
+			MenuDlg(MapGui, "SettingsBtn", "HomeBtn"), SettingsDlg(MapGui), BuyAdFreeDlg(MapGui),
 		};
 	}
 	
@@ -163,6 +163,28 @@ public static partial class Scenes {
 		bd.goPrevPurchaseNote.transform.localPosition = new Vector3(0f, 2.8f, 0f);
 		bd.acSuccess = Make.Clip("Success");
 		return bd.gameObject;
+	}
+	
+	/// <summary>
+	/// The ad-free shop, opened by the settings' AdFreeBtn: the buy controls (Active) or the
+	/// store's progress and results (Processing).
+	/// </summary>
+	public static GameObject BuyAdFreeDlg(string parent) {
+		
+		string d = parent + "/BuyAdFreeDlg/Dlg/";
+		BuyAdFreeDlg ad = SlideDialog(parent, "BuyAdFreeDlg", "Active/BuyStoreAdFreeBtn", "Active/BuyRestoreAdFreeBtn",
+			"Processing/BuyAdFreeContinueBtn", "BuyAdFreeExitBtn").AddComponent<BuyAdFreeDlg>();
+		ad.goActive = Make.Obj(d + "Active");
+		ad.goPrice = Make.Text(d + "Active/Price").gameObject;
+		ad.goProcessing = Make.Obj(d + "Processing");
+		ad.goNote = Make.Text(d + "Processing/Note").gameObject;
+		ad.goConnecting = Make.Obj(d + "Processing/Connecting");
+		ad.goAdFreeIcon = Make.Obj(d + "Processing/AdFreeIcon");
+		ad.goContinueBtn = Make.Obj(d + "Processing/BuyAdFreeContinueBtn");
+		// Hidden on every open and never shown again: restoring is BuyRestoreAdFreeBtn's.
+		ad.goRestorePurchaseBtn = Make.Obj(d + "Processing/RestorePurchaseBtn");
+		ad.acSuccess = Make.Clip("Success");
+		return ad.gameObject;
 	}
 	
 	/// <summary>The menu, sliding in from the left above the menu button in the bottom-left corner.</summary>

@@ -17,36 +17,25 @@ public class SPFacebook
 	public List<FacebookUserInfo> friendsList = new List<FacebookUserInfo>();
 	public Dictionary<string, FBScore> appScores = new Dictionary<string, FBScore>();
 
-	Dictionary<string, List<System.Delegate>> listeners = new Dictionary<string, List<System.Delegate>>();
+	Dictionary<string, List<DataEventHandlerFunction>> listeners = new Dictionary<string, List<DataEventHandlerFunction>>();
 
 	public void addEventListener(string eventName, EventHandlerFunction handler)
 	{
-		AddListener(eventName, handler);
+		addEventListener(eventName, e => handler());
 	}
 
 	public void addEventListener(string eventName, DataEventHandlerFunction handler)
 	{
-		AddListener(eventName, handler);
-	}
-
-	void AddListener(string eventName, System.Delegate handler)
-	{
 		if(!listeners.ContainsKey(eventName))
-			listeners[eventName] = new List<System.Delegate>();
+			listeners[eventName] = new List<DataEventHandlerFunction>();
 		listeners[eventName].Add(handler);
 	}
 
 	void Dispatch(string eventName, object data)
 	{
-		if(!listeners.ContainsKey(eventName))
-			return;
-		foreach(System.Delegate handler in listeners[eventName].ToArray())
-		{
-			if(handler is EventHandlerFunction)
-				((EventHandlerFunction)handler)();
-			else
-				((DataEventHandlerFunction)handler)(new CEvent(data));
-		}
+		if(listeners.ContainsKey(eventName))
+			foreach(DataEventHandlerFunction handler in listeners[eventName].ToArray())
+				handler(new CEvent(data));
 	}
 
 	public void Init()

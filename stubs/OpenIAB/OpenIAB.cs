@@ -16,8 +16,7 @@ namespace OnePF
 		public static void init(Options options)
 		{
 			Debug.Log("OpenIAB: init");
-			if(OpenIABEventManager.billingSupportedEvent != null)
-				OpenIABEventManager.billingSupportedEvent();
+			OpenIABEventManager.billingSupportedEvent?.Invoke();
 		}
 
 		/// <summary>
@@ -26,8 +25,7 @@ namespace OnePF
 		public static void queryInventory(string[] skus)
 		{
 			Debug.Log("OpenIAB: queryInventory " + string.Join(", ", skus));
-			if(OpenIABEventManager.queryInventorySucceededEvent != null)
-				OpenIABEventManager.queryInventorySucceededEvent(new Inventory());
+			OpenIABEventManager.queryInventorySucceededEvent?.Invoke(new Inventory());
 		}
 
 		/// <summary>
@@ -36,22 +34,19 @@ namespace OnePF
 		public static void purchaseProduct(string sku, string developerPayload)
 		{
 			Debug.Log("OpenIAB: purchaseProduct " + sku + " failed (unpaid)");
-			if(OpenIABEventManager.purchaseFailedEvent != null)
-				OpenIABEventManager.purchaseFailedEvent(-1, "unpaid");
+			OpenIABEventManager.purchaseFailedEvent?.Invoke(-1, "unpaid");
 		}
 
 		public static void restoreTransactions()
 		{
 			Debug.Log("OpenIAB: restoreTransactions failed (nothing to restore)");
-			if(OpenIABEventManager.restoreFailedEvent != null)
-				OpenIABEventManager.restoreFailedEvent("nothing to restore");
+			OpenIABEventManager.restoreFailedEvent?.Invoke("nothing to restore");
 		}
 
 		public static void consumeProduct(Purchase purchase)
 		{
 			Debug.Log("OpenIAB: consumeProduct " + purchase.Sku);
-			if(OpenIABEventManager.consumePurchaseSucceededEvent != null)
-				OpenIABEventManager.consumePurchaseSucceededEvent(purchase);
+			OpenIABEventManager.consumePurchaseSucceededEvent?.Invoke(purchase);
 		}
 
 		public static void unbindService()

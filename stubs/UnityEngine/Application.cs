@@ -1,6 +1,5 @@
 // Stand-in for Unity's engine: time, application, debug log, resources, text assets and script attributes.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -23,7 +22,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { Android }
 
 	public static class Application
 	{
@@ -52,51 +51,31 @@ namespace UnityEngine
 		public static void LogError(object message) => Console.WriteLine("Error: " + Text(message));
 	}
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone => true;
-		public float progress => 1f;
-	}
-
 	public static class Resources
 	{
 		/// <summary>Live GameObjects and components of the type, inactive ones included (assets are not tracked).</summary>
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			List<Object> found = new List<Object>();
-			foreach (GameObject go in Engine.AllObjects())
-			{
-				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (Component c in go.components)
-					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
-			}
-			return found.ToArray();
-		}
+		public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindAll(type, true).ToArray();
 
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+		/// <summary>Nothing to unload (Unity returns an AsyncOperation, which the game does not use).</summary>
+		public static void UnloadUnusedAssets() { }
 	}
 
 	/// <summary>Text the host hands the game, e.g. new TextAsset(xml) { name = "level1" }.</summary>
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text ?? ""; }
 
 		public string text { get; }
-		public override string ToString() => text;
 	}
 
-	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
 	}
 
-	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
 
 	/// <summary>AddComponent adds the required components first.</summary>
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public readonly Type m_Type0;

@@ -6,13 +6,12 @@ namespace UnityEngine
 	/// <summary>A named clip; the host makes them with new AudioClip { name = ... }.</summary>
 	public class AudioClip : Object { }
 
-	/// <summary>Nothing is heard: a sound played counts as playing until stopped.</summary>
+	/// <summary>Nothing is heard: a source counts as playing once it has played.</summary>
 	public class AudioSource : Behaviour
 	{
 		[NonSerialized] bool playing;
 
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
 		public bool mute { get; set; }
 		public bool loop { get; set; }
 		public bool isPlaying => playing;
@@ -27,25 +26,20 @@ namespace UnityEngine
 				return;
 			}
 			playing = true;
-			Report(clip, mute);
+			if (!mute) Print(clip);
 		}
 
-		public void Stop() => playing = false;
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		public void PlayOneShot(AudioClip clip)
 		{
-			if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
-			if (isActiveAndEnabled) Report(clip, mute);
+			if (clip == null) Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
+			else if (isActiveAndEnabled && !mute) Print(clip);
 		}
 
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
-			if (clip != null) Report(clip, false);
+			if (clip != null) Print(clip);
 		}
 
-		static void Report(AudioClip clip, bool muted)
-		{
-			if (!muted) Console.WriteLine("Sound: " + clip.name);
-		}
+		static void Print(AudioClip clip) => Console.WriteLine("Sound: " + clip.name);
 	}
 }

@@ -21,13 +21,11 @@ namespace UnityEngine
 		/// <summary>Set by the host: makes the named scene's objects.</summary>
 		public static Action<string> SceneBuilder;
 
-		// The frame's input, read by Input and cleared after each Step (held buttons, held keys and
-		// the mouse position persist until changed).
-		public static List<Touch> touches = new List<Touch>();
-		public static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-		public static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		public static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
-		public static bool[] mouseButtonsDown = new bool[3], mouseButtonsUp = new bool[3], mouseButtonsHeld = new bool[3];
+		// The frame's input, read by Input and cleared after each Step (held buttons and the mouse
+		// position persist until changed).
+		public static readonly List<Touch> touches = new List<Touch>();
+		public static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+		public static readonly bool[] mouseButtonsDown = new bool[3], mouseButtonsUp = new bool[3], mouseButtonsHeld = new bool[3];
 		public static Vector3 mousePosition;
 
 		/// <summary>Set by Application.Quit.</summary>
@@ -59,22 +57,18 @@ namespace UnityEngine
 			public bool cancelled;
 		}
 
+		/// <summary>Unity's built-in layers that are looked up: Default (0) and UI (5).</summary>
 		static string[] DefaultLayers()
 		{
 			string[] l = new string[32];
-			for (int i = 0; i < 32; i++) l[i] = "";
-			l[0] = "Default"; l[1] = "TransparentFX"; l[2] = "Ignore Raycast"; l[4] = "Water"; l[5] = "UI";
+			Array.Fill(l, "");
+			l[0] = "Default";
+			l[5] = "UI";
 			return l;
 		}
 
 		/// <summary>Every live GameObject, active or not, in creation order.</summary>
-		public static IEnumerable<GameObject> AllObjects()
-		{
-			List<GameObject> live = new List<GameObject>(objects.Count);
-			foreach (GameObject go in objects)
-				if (!go.destroyed) live.Add(go);
-			return live;
-		}
+		public static IEnumerable<GameObject> AllObjects() => objects.FindAll(go => !go.destroyed);
 
 		// ---------------------------------------------------------------- scenes and frames
 
@@ -126,14 +120,10 @@ namespace UnityEngine
 					Send(mb, "Start", null, false);
 				}
 			}
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (mb.running && mb.started && !mb.destroyed) Send(mb, "Update", null, false);
-
+			SendToStarted("Update");
 			RunInvokes();
 			RunCoroutines(false);
-
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (mb.running && mb.started && !mb.destroyed) Send(mb, "LateUpdate", null, false);
+			SendToStarted("LateUpdate");
 
 			RunCoroutines(true);
 
@@ -146,12 +136,22 @@ namespace UnityEngine
 
 			if (pendingLevel != null) LoadScene(pendingLevel);
 
+			ClearFrameInput();
+			Compact();
+		}
+
+		static void SendToStarted(string message)
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (mb.running && mb.started && !mb.destroyed) Send(mb, message, null, false);
+		}
+
+		static void ClearFrameInput()
+		{
 			touches.Clear();
 			keysUp.Clear();
-			keysDown.Clear();
-			Array.Clear(mouseButtonsDown, 0, mouseButtonsDown.Length);
-			Array.Clear(mouseButtonsUp, 0, mouseButtonsUp.Length);
-			Compact();
+			Array.Clear(mouseButtonsDown);
+			Array.Clear(mouseButtonsUp);
 		}
 
 		internal static void RequestLevel(string name) => pendingLevel = name;
@@ -167,11 +167,7 @@ namespace UnityEngine
 		/// <summary>For tests: forgets every object (no messages), timers, input and time.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects)
-			{
-				go.destroyed = true;
-				foreach (Component c in go.components) c.destroyed = true;
-			}
+			foreach (GameObject go in objects) MarkDestroyed(go);
 			objects.Clear();
 			behaviours.Clear();
 			colliders.Clear();
@@ -182,19 +178,12 @@ namespace UnityEngine
 			pendingLevel = null;
 			building = 0;
 			Time.ResetTime();
-			touches.Clear();
-			keysUp.Clear();
-			keysDown.Clear();
-			keysHeld.Clear();
-			mouseButtonsDown = new bool[3];
-			mouseButtonsUp = new bool[3];
-			mouseButtonsHeld = new bool[3];
+			ClearFrameInput();
+			Array.Clear(mouseButtonsHeld);
 			mousePosition = Vector3.zero;
 			quitRequested = false;
 			Application.loadedLevelName = "";
-			string[] def = DefaultLayers();
-			if (layers == null || layers.Length != 32) layers = def;
-			else Array.Copy(def, layers, 32);
+			layers = DefaultLayers();
 			exceptions.Clear();
 		}
 
@@ -238,35 +227,32 @@ namespace UnityEngine
 		/// </summary>
 		internal static void SyncBehaviour(MonoBehaviour mb)
 		{
-			if (Building || mb.destroyed || mb.gameObject == null) return;
+			if (Building || mb.destroyed) return;
 			GameObject go = mb.gameObject;
-			if (go.activeInHierarchy)
+			if (!go.activeInHierarchy)
 			{
-				if (!mb.awoken)
-				{
-					mb.awoken = true;
-					Send(mb, "Awake", null, false);
-				}
-				if (mb.enabled && !mb.running && go.activeInHierarchy && !mb.destroyed)
-				{
-					mb.running = true;
-					Send(mb, "OnEnable", null, false);
-				}
-				else if (!mb.enabled && mb.running)
-				{
-					mb.running = false;
-					Send(mb, "OnDisable", null, false);
-				}
-			}
-			else
-			{
-				if (mb.running)
-				{
-					mb.running = false;
-					Send(mb, "OnDisable", null, false);
-				}
+				Disable(mb);
 				StopCoroutines(mb);
+				return;
 			}
+			if (!mb.awoken)
+			{
+				mb.awoken = true;
+				Send(mb, "Awake", null, false);
+			}
+			if (!mb.enabled) Disable(mb);
+			else if (!mb.running && go.activeInHierarchy && !mb.destroyed)
+			{
+				mb.running = true;
+				Send(mb, "OnEnable", null, false);
+			}
+		}
+
+		static void Disable(MonoBehaviour mb)
+		{
+			if (!mb.running) return;
+			mb.running = false;
+			Send(mb, "OnDisable", null, false);
 		}
 
 		internal static void QueueDestroy(Object obj)
@@ -274,29 +260,20 @@ namespace UnityEngine
 			if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
 		}
 
-		/// <summary>OnDisable then OnDestroy (children too), then the object is gone.</summary>
+		/// <summary>
+		/// A GameObject gets OnDisable then OnDestroy (children too), then it is gone; an asset is
+		/// just gone. The game destroys no components on their own.
+		/// </summary>
 		internal static void DestroyNow(Object obj)
 		{
-			if ((object)obj == null || obj.destroyed) return;
-			switch (obj)
+			if (obj.destroyed) return;
+			if (obj is GameObject go)
 			{
-				case GameObject go:
-					SendDestroyMessages(go);
-					go.transform.parentTransform?.children.Remove(go.transform);
-					MarkDestroyed(go);
-					break;
-				case Transform _:
-					Debug.LogError("Destroying the transform component is not allowed.");
-					break;
-				case Component c:
-					if (c is MonoBehaviour mb) SendDestroyMessages(mb);
-					c.gameObject?.components.Remove(c);
-					c.destroyed = true;
-					break;
-				default:
-					obj.destroyed = true;
-					break;
+				SendDestroyMessages(go);
+				go.transform.parentTransform?.children.Remove(go.transform);
+				MarkDestroyed(go);
 			}
+			else obj.destroyed = true;
 		}
 
 		static void SendDestroyMessages(GameObject go)
@@ -309,13 +286,9 @@ namespace UnityEngine
 		static void SendDestroyMessages(MonoBehaviour mb)
 		{
 			if (mb.destroyed) return;
-			if (mb.running)
-			{
-				mb.running = false;
-				Send(mb, "OnDisable", null, false);
-			}
+			Disable(mb);
 			StopCoroutines(mb);
-			CancelInvoke(mb, null);
+			CancelInvoke(mb);
 			if (mb.awoken)
 			{
 				mb.awoken = false;
@@ -357,10 +330,10 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the message if the behaviour has it; a returned IEnumerator runs as a coroutine.</summary>
-		internal static bool Send(MonoBehaviour mb, string name, object argument, bool withArgument)
+		internal static void Send(MonoBehaviour mb, string name, object argument, bool withArgument)
 		{
 			MethodInfo m = FindMessage(mb.GetType(), name, withArgument);
-			if (m == null) return false;
+			if (m == null) return;
 			object[] args = null;
 			ParameterInfo[] ps = m.GetParameters();
 			if (ps.Length == 1)
@@ -375,7 +348,6 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
 			catch (ArgumentException e) { LogException(e); }
-			return true;
 		}
 
 		internal static void LogException(Exception e)
@@ -397,10 +369,10 @@ namespace UnityEngine
 			invokes.Add(new Invocation { owner = mb, method = method, time = Time.timeDouble + time });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour mb, string method)
+		internal static void CancelInvoke(MonoBehaviour mb)
 		{
 			foreach (Invocation i in invokes)
-				if (ReferenceEquals(i.owner, mb) && (method == null || i.method == method)) i.cancelled = true;
+				if (ReferenceEquals(i.owner, mb)) i.cancelled = true;
 		}
 
 		/// <summary>Due invokes fire by game time, until cancelled or their behaviour is destroyed.</summary>
@@ -457,7 +429,6 @@ namespace UnityEngine
 			if (co.done) return;
 			co.frame = Time.frameCount;
 			co.phase = phase;
-			co.waitFor = null;
 			switch (current)
 			{
 				case WaitForSeconds w:
@@ -470,10 +441,6 @@ namespace UnityEngine
 				case Coroutine c:
 					co.wait = Coroutine.Wait.Routine;
 					co.waitFor = c;
-					break;
-				case IEnumerator nested:
-					co.wait = Coroutine.Wait.Routine;
-					co.waitFor = StartCoroutine(co.owner, nested);
 					break;
 				default:
 					co.wait = Coroutine.Wait.NextFrame;
@@ -495,7 +462,7 @@ namespace UnityEngine
 			{
 				case Coroutine.Wait.EndOfFrame: return endOfFrame && co.phase < phase;
 				case Coroutine.Wait.Seconds: return !endOfFrame && co.frame < Time.frameCount && Time.timeDouble + 1e-6 >= co.until;
-				case Coroutine.Wait.Routine: return !endOfFrame && (co.waitFor == null || co.waitFor.done);
+				case Coroutine.Wait.Routine: return !endOfFrame && co.waitFor.done;
 				default: return !endOfFrame && co.frame < Time.frameCount;
 			}
 		}
@@ -514,31 +481,20 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- Instantiate
 
-		internal static Component CloneComponent(Component original, Tuple<Vector3, Quaternion> place)
-		{
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-			CloneInto(original.gameObject, place, map);
-			return (Component)map[original];
-		}
-
-		internal static GameObject Clone(GameObject original, Tuple<Vector3, Quaternion> place)
-		{
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-			return CloneInto(original, place, map);
-		}
-
 		/// <summary>
 		/// Copies the hierarchy with each component's fields; references into the copied hierarchy
-		/// (and in arrays and lists) point at the copies. Awake/OnEnable follow if the copy is active.
+		/// (and in arrays and lists) point at the copies. The copy stands where the original does,
+		/// with no parent; Awake/OnEnable follow if it is active.
 		/// </summary>
-		static GameObject CloneInto(GameObject original, Tuple<Vector3, Quaternion> place, Dictionary<Object, Object> map)
+		internal static GameObject Clone(GameObject original)
 		{
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneObject(original, null, map);
 			foreach (KeyValuePair<Object, Object> pair in map)
 				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
 			root.name = original.name + "(Clone)";
-			root.transform.localPosition = place != null ? place.Item1 : original.transform.position;
-			root.transform.localRotation = place != null ? place.Item2 : original.transform.rotation;
+			root.transform.position = original.transform.position;
+			root.transform.rotation = original.transform.rotation;
 			SyncTree(root);
 			return root;
 		}

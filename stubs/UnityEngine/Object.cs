@@ -5,7 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	/// <summary>The game always passes DontRequireReceiver.</summary>
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	/// <summary>
 	/// Base of everything the engine owns. A destroyed object equals null and converts to false,
@@ -13,8 +14,6 @@ namespace UnityEngine
 	/// </summary>
 	public class Object
 	{
-		static int lastId;
-		int id = ++lastId;
 		string objectName = "";
 		internal bool destroyed;
 
@@ -32,34 +31,13 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => Alive(o);
 
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
-		public override int GetHashCode() => id;
-		public override string ToString() => name + " (" + GetType().FullName + ")";
+		public override int GetHashCode() => base.GetHashCode();
 
-		/// <summary>A copy of an asset; GameObjects and components are cloned by the engine instead.</summary>
-		internal virtual Object CloneAsset()
-		{
-			Object copy = (Object)MemberwiseClone();
-			copy.id = ++lastId;
-			return copy;
-		}
-
-		/// <summary>Copies the whole hierarchy (a component's object, for a component) and names the copy "(Clone)".</summary>
+		/// <summary>Copies a GameObject's whole hierarchy (the game copies nothing else) and names the copy "(Clone)".</summary>
 		public static Object Instantiate(Object original)
 		{
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Engine.Clone(go, null);
-			if (original is Component c) return Engine.CloneComponent(c, null);
-			Object copy = original.CloneAsset();
-			copy.name = original.name + "(Clone)";
-			return copy;
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Engine.Clone(go, Tuple.Create(position, rotation));
-			if (original is Component c) return Engine.CloneComponent(c, Tuple.Create(position, rotation));
-			return Instantiate(original);
+			return Engine.Clone((GameObject)original);
 		}
 
 		/// <summary>Destroyed at the end of the frame.</summary>
@@ -74,36 +52,32 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
 		}
 
-		/// <summary>Objects, and components, on objects active in the hierarchy.</summary>
-		public static Object[] FindObjectsOfType(Type type)
+		/// <summary>The first component of the type on an object active in the hierarchy.</summary>
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			List<Object> found = FindAll(typeof(T), false);
+			return found.Count > 0 ? (T)found[0] : null;
+		}
+
+		/// <summary>Live objects and components of the type in creation order; only on objects active in the hierarchy unless asked.</summary>
+		internal static List<Object> FindAll(Type type, bool includeInactive)
 		{
 			List<Object> found = new List<Object>();
 			foreach (GameObject go in Engine.AllObjects())
 			{
-				if (!go.activeInHierarchy) continue;
+				if (!includeInactive && !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components)
 					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			return found;
 		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 	}
 
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool keepOnLoad;
-		bool active = true;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -116,14 +90,14 @@ namespace UnityEngine
 		public Transform transform { get; }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool activeSelf => active;
+		public bool activeSelf { get; private set; } = true;
 
 		public bool activeInHierarchy
 		{
 			get
 			{
 				for (Transform t = transform; t != null; t = t.parentTransform)
-					if (!t.gameObject.active || t.gameObject.destroyed) return false;
+					if (!t.gameObject.activeSelf || t.gameObject.destroyed) return false;
 				return true;
 			}
 		}
@@ -131,8 +105,8 @@ namespace UnityEngine
 		/// <summary>Sends OnEnable/OnDisable (and Awake the first time) through the hierarchy at once.</summary>
 		public void SetActive(bool value)
 		{
-			if (active == value) return;
-			active = value;
+			if (activeSelf == value) return;
+			activeSelf = value;
 			Transform p = transform.parentTransform;
 			if (p == null || p.gameObject.activeInHierarchy) Engine.SyncTree(this);
 		}
@@ -156,13 +130,6 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-		public T GetComponent<T>()
-		{
-			foreach (Component c in components)
-				if (c is T t && !c.destroyed) return t;
-			return default;
-		}
-
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components)
@@ -170,64 +137,31 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in components)
-				if (c is T t && !c.destroyed) list.Add(t);
-			return list.ToArray();
-		}
-
-		public Component[] GetComponents(Type type) => GetComponentsInChildren(type, true, false);
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
 		/// <summary>Depth first from this object; only objects active in the hierarchy unless asked.</summary>
-		public T GetComponentInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default;
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive, true), c => (T)(object)c);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			Component[] all = GetComponentsInChildren(type, false, true);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		Component[] GetComponentsInChildren(Type type, bool includeInactive, bool recurse)
-		{
-			List<Component> list = new List<Component>();
-			Collect(this, type, includeInactive, recurse, list);
+			List<T> list = new List<T>();
+			Collect(this, includeInactive, list);
 			return list.ToArray();
 		}
 
-		static void Collect(GameObject go, Type type, bool includeInactive, bool recurse, List<Component> list)
+		static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
 		{
 			if (go.destroyed || (!includeInactive && !go.activeInHierarchy)) return;
 			foreach (Component c in go.components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			if (recurse)
-				foreach (Transform child in go.transform.children)
-					Collect(child.gameObject, type, includeInactive, true, list);
+				if (!c.destroyed && c is T t) list.Add(t);
+			foreach (Transform child in go.transform.children)
+				Collect(child.gameObject, includeInactive, list);
 		}
 
 		/// <summary>Calls the method on every MonoBehaviour here, private ones included.</summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			bool received = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed && Engine.Send(mb, methodName, value, true)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				if (c is MonoBehaviour mb && !mb.destroyed) Engine.Send(mb, methodName, value, true);
 		}
-
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
 		/// <summary>An active object by name, or by a path such as "A/B/C" ("/A/B" for a root A).</summary>
 		public static GameObject Find(string name)
@@ -251,25 +185,18 @@ namespace UnityEngine
 		public AudioSource audio => GetComponent<AudioSource>();
 	}
 
+	/// <summary>Always attached: the engine sets its object before anything else can see it.</summary>
 	public class Component : Object
 	{
 		[NonSerialized] internal GameObject owner;
 
 		public GameObject gameObject => owner;
-		public Transform transform => owner?.transform;
-		public override string name { get => owner != null ? owner.name : base.name; set { if (owner != null) owner.name = value; else base.name = value; } }
+		public Transform transform => owner.transform;
+		public override string name { get => owner.name; set => owner.name = value; }
 		public string tag { get => owner.tag; set => owner.tag = value; }
 
 		public T GetComponent<T>() => owner.GetComponent<T>();
-		public Component GetComponent(Type type) => owner.GetComponent(type);
-		public T[] GetComponents<T>() => owner.GetComponents<T>();
-		public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-
-		public void SendMessage(string methodName) => owner.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
-		public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
 
 		// Unity 4 shortcuts.
 		public Renderer renderer => owner.renderer;
@@ -280,15 +207,19 @@ namespace UnityEngine
 	{
 		bool m_Enabled = true;
 
+		/// <summary>A MonoBehaviour gets OnEnable/OnDisable at once.</summary>
 		public bool enabled
 		{
 			get => m_Enabled;
-			set { if (m_Enabled == value) return; m_Enabled = value; EnabledChanged(); }
+			set
+			{
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (this is MonoBehaviour mb) Engine.SyncBehaviour(mb);
+			}
 		}
 
-		public bool isActiveAndEnabled => m_Enabled && owner != null && owner.activeInHierarchy;
-
-		internal virtual void EnabledChanged() { }
+		public bool isActiveAndEnabled => m_Enabled && owner.activeInHierarchy;
 	}
 
 	/// <summary>
@@ -299,29 +230,24 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool awoken, started, running;
 
-		internal override void EnabledChanged() => Engine.SyncBehaviour(this);
-
 		/// <summary>Calls the method after time seconds of game time, unless cancelled or destroyed first.</summary>
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-		public void CancelInvoke() => Engine.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
+		public void CancelInvoke() => Engine.CancelInvoke(this);
 
 		/// <summary>Runs the routine at once up to its first yield; null if this object is inactive.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
 	/// <summary>A running routine; yield it to wait until it has finished.</summary>
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal enum Wait { NextFrame, Seconds, EndOfFrame, Routine }
 

@@ -4,21 +4,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
-		bool m_Enabled = true;
+		public bool enabled { get; set; } = true;
 
-		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-
-		internal bool Live => !destroyed && m_Enabled && gameObject != null && gameObject.activeInHierarchy;
-		internal virtual bool Overlaps(Vector3 centre, float radius) => false;
-		internal virtual bool Hit(Ray ray, float maxDistance, out RaycastHit hit) { hit = default; return false; }
+		internal bool Live => !destroyed && enabled && owner.activeInHierarchy;
+		internal abstract bool Overlaps(Vector3 centre, float radius);
+		internal abstract bool Hit(Ray ray, float maxDistance, out RaycastHit hit);
 	}
 
 	/// <summary>A box of size about center, scaled, turned and placed by the transform.</summary>
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; } = Vector3.zero;
+		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 
 		Vector3 WorldCenter => transform.TransformPoint(center);
@@ -59,21 +57,17 @@ namespace UnityEngine
 				if (tMin > tMax) return false;
 			}
 			if (tMin < 0f || tMin > maxDistance) return false;
-			hit = new RaycastHit { collider = this, distance = tMin, point = ray.GetPoint(tMin) };
+			hit = new RaycastHit { collider = this, distance = tMin };
 			return true;
 		}
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
-
-		static bool InMask(Collider c, int mask) => (mask & (1 << c.gameObject.layer)) != 0;
+		internal static bool InMask(Component c, int mask) => (mask & (1 << c.gameObject.layer)) != 0;
 
 		/// <summary>Active, enabled colliders on a layer in the mask that touch the sphere.</summary>
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			List<Collider> found = new List<Collider>();
 			foreach (Collider c in Engine.colliders)
@@ -82,39 +76,29 @@ namespace UnityEngine
 		}
 
 		/// <summary>The nearest hit within maxDistance.</summary>
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default;
-			bool any = false;
 			foreach (Collider c in Engine.colliders)
-			{
-				if (c.Live && InMask(c, layerMask) && c.Hit(ray, maxDistance, out RaycastHit h) && (!any || h.distance < hitInfo.distance))
-				{
+				if (c.Live && InMask(c, layerMask) && c.Hit(ray, maxDistance, out RaycastHit h) && (hitInfo.collider == null || h.distance < hitInfo.distance))
 					hitInfo = h;
-					any = true;
-				}
-			}
-			return any;
+			return hitInfo.collider != null;
 		}
 	}
 
-	public class Collider2D : Component
+	public abstract class Collider2D : Component
 	{
-		bool m_Enabled = true;
-
-		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-
-		internal bool Live => !destroyed && m_Enabled && gameObject != null && gameObject.activeInHierarchy;
-		public virtual bool OverlapPoint(Vector2 point) => false;
+		internal bool Live => !destroyed && owner.activeInHierarchy;
+		internal abstract bool OverlapPoint(Vector2 point);
 	}
 
 	/// <summary>An x-y rectangle of size about offset, scaled by the transform's lossy scale.</summary>
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 offset { get; set; } = Vector2.zero;
-		public Vector2 size { get; set; } = Vector2.one;
+		public Vector2 offset { get; set; }
+		public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
-		public override bool OverlapPoint(Vector2 point)
+		internal override bool OverlapPoint(Vector2 point)
 		{
 			Vector3 c = transform.TransformPoint(offset), s = transform.lossyScale;
 			return Math.Abs(point.x - c.x) <= Math.Abs(size.x * s.x) / 2f && Math.Abs(point.y - c.y) <= Math.Abs(size.y * s.y) / 2f;
@@ -123,16 +107,14 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = Physics.DefaultRaycastLayers;
-
 		/// <summary>The collider under the point; where several are, the one with the lowest world z.</summary>
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask)
 		{
 			Collider2D best = null;
 			float bestZ = float.PositiveInfinity;
 			foreach (Collider2D c in Engine.colliders2D)
 			{
-				if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.OverlapPoint(point)) continue;
+				if (!c.Live || !Physics.InMask(c, layerMask) || !c.OverlapPoint(point)) continue;
 				float z = c.transform.position.z;
 				if (z < bestZ) { best = c; bestZ = z; }
 			}

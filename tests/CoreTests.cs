@@ -12,19 +12,13 @@ public class CoreTests : IDisposable {
 	public CoreTests() {
 		Engine.Reset();
 		Engine.persistentDataPath = dir;
-		NewGameManager();
+		TestGame.NewGameManager();
 	}
 	
 	public void Dispose() {
 		Assert.Empty(Engine.exceptions);
 		Engine.Reset();
 		Directory.Delete(dir, true);
-	}
-	
-	/// <summary>As a restarted game has: the next use of Instance makes it anew from the save.</summary>
-	static void NewGameManager() {
-		typeof(GameManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
-			.First(f => f.FieldType == typeof(GameManager)).SetValue(null, null);
 	}
 	
 	static PlayerData Player => GameManager.Instance.gamePrefs.Player;
@@ -49,7 +43,7 @@ public class CoreTests : IDisposable {
 		GameManager.Instance.ToggleMusic();
 		GameManager.Instance.Save();
 		
-		NewGameManager();
+		TestGame.NewGameManager();
 		
 		Assert.Equal(4, Player.Lives);
 		Assert.Equal(20, Player.Diamonds);
@@ -164,14 +158,6 @@ public class CoreTests : IDisposable {
 			go.AddComponent<AudioManager>().audioClips = new[] { clip };
 		});
 		
-		string Played(Action play) {
-			TextWriter old = Console.Out;
-			StringWriter sw = new StringWriter();
-			Console.SetOut(sw);
-			try { play(); }
-			finally { Console.SetOut(old); }
-			return sw.ToString();
-		}
 		Action playAll = () => {
 			AudioManager.Instance.PlayClip(clip);
 			AudioManager.Instance.PlayClip(0);
@@ -179,9 +165,9 @@ public class CoreTests : IDisposable {
 		};
 		
 		GameManager.Instance.gamePrefs.Settings.ToggleAudio();
-		Assert.DoesNotContain("Sound:", Played(playAll));
+		Assert.DoesNotContain("Sound:", TestGame.Capture(playAll));
 		
 		GameManager.Instance.gamePrefs.Settings.ToggleAudio();
-		Assert.Equal(3, Played(playAll).Split('\n').Count(l => l.Trim() == "Sound: click"));
+		Assert.Equal(3, TestGame.Capture(playAll).Split('\n').Count(l => l.Trim() == "Sound: click"));
 	}
 }

@@ -13,8 +13,7 @@ public static class TestGame {
 	public static string Start(string scene = "Loader", string dir = null) {
 		
 		dir ??= Directory.CreateTempSubdirectory("game").FullName;
-		typeof(GameManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-			.First(f => f.FieldType == typeof(GameManager)).SetValue(null, null);
+		NewGameManager();
 		// Nor does a new process keep the sign-in state, or the old objects' sign-in and billing listeners.
 		foreach (FieldInfo f in typeof(FBManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Concat(typeof(OpenIABEventManager).GetFields())) {
 			f.SetValue(null, f.FieldType == typeof(bool) ? false : null);
@@ -25,6 +24,12 @@ public static class TestGame {
 			.GetValue(SPFacebook.instance)).Clear();
 		Capture(() => Game.Start(scene, dir));
 		return dir;
+	}
+	
+	/// <summary>As a restarted game has: the next use of Instance makes it anew from the save.</summary>
+	public static void NewGameManager() {
+		typeof(GameManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.First(f => f.FieldType == typeof(GameManager)).SetValue(null, null);
 	}
 	
 	/// <summary>Carries out each command and returns what was printed.</summary>

@@ -36,8 +36,9 @@ public static class Game {
 		if (a.Length == 0 || Quitted) {
 			return;
 		}
+		int needs = a[0] == "drag" ? 4 : a[0] == "tap" || a[0] == "pinch" || a[0] == "wait" ? 2 : 1;
 		
-		switch (a[0]) {
+		switch (a.Length < needs ? "" : a[0]) {
 		case "tap":
 			Vector3 p;
 			if (a.Length == 3 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out p.x)) {
@@ -179,10 +180,14 @@ public static class Game {
 		return c != null ? go.transform.TransformPoint(c.center) : go.transform.position;
 	}
 	
-	/// <summary>The scene's name, each active text by path, each active gem with its cell, id and screen point.</summary>
+	/// <summary>The scene's name, the main camera's position, each active text by path, each active gem with its cell, id and screen point.</summary>
 	static void Show() {
 		
 		Console.WriteLine("Scene: " + Application.loadedLevelName);
+		if (UnityEngine.Camera.main != null) {
+			Vector3 c = UnityEngine.Camera.main.transform.position;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Camera {0:0.##} {1:0.##} {2:0.##}", c.x, c.y, c.z));
+		}
 		foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy)) {
 			TextMesh tm = go.GetComponent<TextMesh>();
 			if (tm != null) {

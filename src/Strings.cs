@@ -21,7 +21,7 @@ public static class Strings {
 		public static readonly string[] StepNotes = {
 			"Line up three gems of a kind\nto clear them and reach the goals.",
 			"The gems fill a cube. Turn it with\none finger, pinch to zoom.",
-			"Tap a gem, or press Select\nto pick one with the sliders.",
+			"Press Select to pick a gem\nwith the sliders.",
 			"Drag the sliders to move the\nselection through rows, columns\nand layers.",
 			"Press Next to see where\nthe selected gem can go.",
 			"Boxes mark the swaps that make\na line. Press Confirm to swap.",

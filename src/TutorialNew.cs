@@ -13,6 +13,7 @@ public class TutorialNew : MonoBehaviour
 	void OnEnable()
 	{
 		step = 0;
+		goNextBtn.SetActive(true);
 		ActivateStep();
 	}
 	

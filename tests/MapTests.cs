@@ -135,6 +135,9 @@ public class MapTests {
 		
 		TestGame.Run("tap TutorialNewExitBtn", "wait 1");
 		Assert.False(TestGame.Active("TutorialDlg"));
+		
+		TestGame.Run("tap MapLevel0", "wait 1", "tap TutorialNewNextBtn");
+		Assert.True(TestGame.Active(d + "Step1"));
 	}
 	
 	[Fact]

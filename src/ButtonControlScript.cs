@@ -67,7 +67,7 @@ public class ButtonControlScript : MonoBehaviour {
 	{
 		scrollAutomatic = true;
 		t2 = Time.time;
-		lastDeltaPos.y = 0;
+		lastDeltaPos.x = 0;
 		
 		if(lastDeltaTime!=0)
 		{
@@ -209,6 +209,10 @@ public class ButtonControlScript : MonoBehaviour {
 					
 					
 				}else
+				if(sliderHit)
+				{
+					CheckButtonUp(t.position);
+				}else
 				if (buttonHit)
 		        {
 		            buttonHit = false;
@@ -291,7 +295,7 @@ public class ButtonControlScript : MonoBehaviour {
 				scrollTarget.position = scrollTargetPos;
 				
 				
-				if(t>scrollDuration)
+				if(t>1)
 				{
 					velocity = 0;
 				}

@@ -29,8 +29,12 @@ public class EasySerializer
 		}
 		BinaryFormatter binaryFormatter = new BinaryFormatter();
 		binaryFormatter.Binder = new VersionDeserializationBinder();
-		object obj = binaryFormatter.Deserialize(stream);
-		stream.Close();
+		object obj;
+		try {
+			obj = binaryFormatter.Deserialize(stream);
+		} finally {
+			stream.Close();
+		}
 		return obj;
 	}
 	

@@ -63,11 +63,15 @@ public class FBManager : MonoBehaviour
 
 		fbDlg.SetState(FBDlg.state.Connecting);
 
-		// A login is only started when not already authenticated.
+		// A login is only started when not already authenticated; else the dialog shows success.
 		if(!IsAuntifivated) 
 		{
 			SPFacebook.instance.Login("email,publish_actions");
 			SA_StatusBar.text = "Log in...";
+		}
+		else
+		{
+			fbDlg.SetState(FBDlg.state.SuccesConnect);
 		}
 	}
 

@@ -252,7 +252,7 @@ public class GUIHome : GUIBase
 		}
 		
 
-		if (state == StateId.SwapItems && lvlMgr.swapJewel1.state == GameConsts.JewelStates.Idle && lvlMgr.swapJewel1.state == GameConsts.JewelStates.Idle)
+		if (state == StateId.SwapItems && lvlMgr.swapJewel1.state == GameConsts.JewelStates.Idle && lvlMgr.swapJewel2.state == GameConsts.JewelStates.Idle)
 		{
 			state = StateId.UpdatingGrid;
 		}
@@ -308,6 +308,10 @@ public class GUIHome : GUIBase
 	{
 
 		Transform tParent = goSliders.transform.FindChild("Lines");
+		
+		//remove the lines of the level loaded before
+		foreach(Transform tLine in tParent)
+			Destroy(tLine.gameObject);
 		
 		Transform tSliderY = goSliders.transform.FindChild("SliderY");
 		Transform tSliderZ = goSliders.transform.FindChild("SliderZ");
@@ -481,9 +485,9 @@ public class GUIHome : GUIBase
 					{
 						moveSelection.y = selection.y - 1;
 						
-						Vector3 tV = trSliderMoveZ.position;
+						Vector3 tV = trSliderMoveY.position;
 						tV.y = ycel + sliderWidth / lvlMgr.rowCount / 2f;
-						trSliderMoveZ.position = tV;
+						trSliderMoveY.position = tV;
 						
 						UpdateSelection();
 						return;
@@ -496,9 +500,9 @@ public class GUIHome : GUIBase
 					{
 						moveSelection.y = selection.y + 1;
 						
-						Vector3 tV = trSliderMoveZ.position;
+						Vector3 tV = trSliderMoveY.position;
 						tV.y = ycel + sliderWidth / lvlMgr.rowCount / 2f;
-						trSliderMoveZ.position = tV;
+						trSliderMoveY.position = tV;
 						
 						UpdateSelection();
 					}
@@ -516,6 +520,8 @@ public class GUIHome : GUIBase
 						Vector3 tV = trSliderMoveZ.position;
 						tV.y = zcel + sliderWidth / lvlMgr.depthCount / 2f;
 						trSliderMoveZ.position = tV;
+						
+						UpdateSelection();
 						return;
 					}
 				}
@@ -529,6 +535,8 @@ public class GUIHome : GUIBase
 						Vector3 tV = trSliderMoveZ.position;
 						tV.y = zcel + sliderWidth / lvlMgr.depthCount / 2f;
 						trSliderMoveZ.position = tV;
+						
+						UpdateSelection();
 					}
 				}
 			}
@@ -821,7 +829,7 @@ public class GUIHome : GUIBase
 		//update items to correct position
 		lvlMgr.SwapObjects(selection, moveSelection);
 		
-		while(lvlMgr.swapJewel1.state != GameConsts.JewelStates.Idle && lvlMgr.swapJewel1.state != GameConsts.JewelStates.Idle)
+		while(lvlMgr.swapJewel1.state != GameConsts.JewelStates.Idle || lvlMgr.swapJewel2.state != GameConsts.JewelStates.Idle)
 			yield return new WaitForSeconds(0.1f);
 		
 		while(lvlMgr.CheckFinishedMove())

@@ -59,7 +59,7 @@ public class GoalsResultDlg : MonoBehaviour {
 			UpdateVariables();
 		}
 		
-		GameObject go = jewels.GetJewelTarget(key);
+		GameObject go = index < goTargets.Length ? jewels.GetJewelTarget(key) : null;
 		
 		if (index < goTargets.Length && go != null) {
 			

@@ -177,7 +177,7 @@ public class HorizontalSmoothScroll : MonoBehaviour
 					currentUIPos.x -= damping * Time.deltaTime;
 					trFrameGroup.position = currentUIPos;
 					
-					if (elapsed > scrollDuration)
+					if (elapsed > 1)
 					{
 						velocity = 0;
 					}

@@ -36,7 +36,7 @@ public class JewelIcons : MonoBehaviour {
 	/// Returns null for unknown ids and before Start has run.
 	/// </summary>
 	public Sprite GetJewelIcon(int id) {
-		if (iconIndexes.ContainsKey(id)) {
+		if (iconIndexes != null && iconIndexes.ContainsKey(id)) {
 			return Icons[ iconIndexes[id] ];
 		}
 		

@@ -1145,8 +1145,8 @@ public class LevelManager : MonoBehaviour {
                                         tmpJewel = tmpObj.GetComponent<Jewel>();
                                         finishedJewelList.Add(tmpJewel);
                                         tmpJewel.MoveDown(srCubeGrid.GetPosition(ci, ri, di));
-                                        break;
                                     }
+                                    break;
                                 }
                                 else if(i == 0 && levelData[prevIndex] == (int)ItemId.Empty)
                                 {

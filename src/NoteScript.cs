@@ -126,8 +126,11 @@ public class NoteScript : MonoBehaviour {
 			text2 = transform.FindChild("Note").GetComponent<TextMesh>();
 		}
 
-		if (text1 != null && text2 != null) {
+		if (text1 != null) {
 			text1.text = text;
+		}
+		
+		if (text2 != null) {
 			text2.text = text;
 		}
 	}

@@ -15,6 +15,7 @@ public class ComponentTests {
 		public List<string> got = new List<string>();
 		void OnButtonPressed(string name) { got.Add(name); }
 		void OnFramePressed(string name) { got.Add(name); }
+		void OnSliderXPressed(float x) { got.Add("SliderX " + x.ToString("0.##")); }
 	}
 	
 	static Camera Cam(string name, string tag = "MainCamera") {
@@ -66,6 +67,7 @@ public class ComponentTests {
 			GameObject play = Make.Button("List/PlayBtn", 0f, 1f, 2f, 1f);
 			play.transform.localPosition = new Vector3(0f, 1f, -1f);
 			Make.Button("List/HelpBtn", 0f, -1f, 2f, 1f).transform.localPosition = new Vector3(0f, -1f, -1f);
+			Make.Button("SliderX", 0f, -4f, 6f, 1f, "UISlider").transform.localPosition = new Vector3(0f, -4f, -1f);
 			toPlay = Make.Add<Receiver>("PlayReceiver");
 			toGui = Make.Add<Receiver>("GUIReceiver");
 			play.AddComponent<ButtonReceiver>().msgReceiver = toPlay.gameObject;
@@ -78,6 +80,7 @@ public class ComponentTests {
 			bcs.scrollSupport = true;
 			bcs.scrollTarget = list;
 			bcs.scrollMax = new Vector2(0f, 5f);
+			bcs.checkSliders = true;
 		});
 		
 		// The button's own receiver gets its presses, the script's receiver the others'.
@@ -85,19 +88,28 @@ public class ComponentTests {
 		Tap(240f, 320f);
 		Assert.Equal(new[] { "PlayBtn" }, toPlay.got);
 		Assert.Equal(new[] { "HelpBtn" }, toGui.got);
+		// A slider tells where it was let go.
+		Tap(320f, 80f);
+		Assert.Equal("SliderX 1", toGui.got[1]);
 		
 		// Released off the button: no press.
 		Touch(TouchPhase.Began, 240f, 480f);
 		Touch(TouchPhase.Ended, 400f, 480f);
-		// A drag that starts on a button scrolls the list with the finger instead of pressing.
+		// A drag that starts on a button scrolls the list with the finger instead of pressing, and
+		// let go, the list glides on up for scrollDuration (0.5 s), slowing down.
 		Drag(240f, 480f, 0f, 160f);
 		Assert.Single(toPlay.got);
-		Assert.Single(toGui.got);
-		Assert.Equal(2f, list.position.y, 3);
+		Assert.Equal(2, toGui.got.Count);
+		Assert.InRange(list.position.y, 2.1f, 2.2f);
+		Wait(0.3f);
+		float y = list.position.y;
+		Wait(0.5f);
+		Assert.InRange(y, 3f, list.position.y - 0.05f);
+		Assert.InRange(list.position.y, 4.2f, 4.8f);
 		
-		// Dragged to 6, past scrollMax, the list eases back to it from the release on.
-		Drag(240f, 240f, 0f, 320f);
-		Assert.InRange(list.position.y, 5.5f, 6f);
+		// Dragged past scrollMax, the list eases back to it from the release on.
+		Drag(240f, 480f, 0f, 160f);
+		Assert.InRange(list.position.y, 5.5f, 6.6f);
 		Wait(1f);
 		Assert.Equal(5f, list.position.y, 3);
 	}
@@ -168,9 +180,12 @@ public class ComponentTests {
 		// Two units left with the finger, then a fling further left, within the ends.
 		Drag(240f, 400f, -160f, 0f);
 		Assert.Equal(-4f, strip.position.x, 3);
-		Wait(1f);
+		// It coasts on for scrollDuration (0.5 s), slowing down.
+		Wait(0.3f);
 		float x = strip.position.x;
-		Assert.InRange(x, -8f, -5f);
+		Wait(0.7f);
+		Assert.InRange(strip.position.x, -8f, x - 0.05f);
+		x = strip.position.x;
 		Wait(0.5f);
 		Assert.Equal(x, strip.position.x);
 		

@@ -86,6 +86,8 @@ public class GameTests {
 		Assert.Equal("0", Text("Score/Txt"));
 		Assert.StartsWith("0/", Text("Goals/Target0/Count"));
 		Assert.Equal(Lm.rowCount * Lm.colCount * Lm.depthCount, Cells(TestGame.Run("show")).Count);
+		// Asked before its Start has run, the gem icons give none.
+		Assert.Null(new GameObject("Icons").AddComponent<JewelIcons>().GetJewelIcon(101));
 	}
 	
 	[Fact]
@@ -217,6 +219,8 @@ public class GameTests {
 		Assert.False(TestGame.Active("LevelFailDlg"));
 		Assert.Equal("1", Text("Moves/CountTxt"));
 		Assert.Equal("0", Text("Score/Txt"));
+		// The slider lines are laid anew: two between the three cells on each axis.
+		Assert.Equal(6, Home.goSliders.transform.Find("Lines").Cast<Transform>().Count());
 		
 		TestGame.Run("tap NextButton", "wait 1", "tap ConfirmButton", "wait 4", "tap NoMoreMovesExitBtn", "wait 2", "tap LevelFailExitBtn", "wait 1");
 		Assert.Equal("Map", Application.loadedLevelName);

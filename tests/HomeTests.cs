@@ -140,6 +140,11 @@ public class HomeTests : IDisposable {
 		Assert.False(TestGame.Active("FBDlg"));
 		Assert.True(TestGame.Active("Scores"));
 		Assert.Equal("Your score: 0", TestGame.Text("TotalScore"));
+		// Connect again while signed in: the dialog shows success at once, and closes.
+		TestGame.Run("tap FBConnectBtn", "wait 1");
+		Assert.True(TestGame.Active("SuccessConnect"));
+		TestGame.Run("tap FBDlgExitBtn", "wait 1");
+		Assert.False(TestGame.Active("FBDlg"));
 		
 		// As the game scene does on completing a level, then back home.
 		Player.SetLevelScore(1, 3, 1250);

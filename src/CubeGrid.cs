@@ -77,7 +77,7 @@ public class CubeGrid : MonoBehaviour {
 										if(blockId >= 100) {
 												go = lvlMgr.GetItem(blockId);
 										}else{
-												go = lvlMgr.GetRandomItem(true, (int)x, (int)y, (int)z);
+												go = lvlMgr.GetRandomItem(true, x, y, z);
 										}
 
 										if(go != null) {

@@ -855,7 +855,7 @@ public class GUIHome : GUIBase
 		
 	}
 	
-	private void CheckSuffle()
+	private void CheckShuffle()
 	{
 	}
 	
@@ -980,10 +980,9 @@ public class GUIHome : GUIBase
 			sliderHit = false;
 			goS = null;
 			
-			Vector3 zeo = pos;
-			zeo = guiCamera.ScreenToWorldPoint(zeo);
+			Vector3 worldPos = guiCamera.ScreenToWorldPoint(pos);
 			
-			Collider2D col = Physics2D.OverlapPoint(zeo, uiLayerMask);
+			Collider2D col = Physics2D.OverlapPoint(worldPos, uiLayerMask);
 			if(col != null)
 			{
 				if(col.tag == "BtnBlocker" )
@@ -996,7 +995,7 @@ public class GUIHome : GUIBase
 					goS = col.transform.gameObject;
 					
 					sliderHit = true;
-					UpdateSliderPos(goS.name,zeo);
+					UpdateSliderPos(goS.name,worldPos);
 					return true;
 				}
 				//button

@@ -130,7 +130,7 @@ public class LevelManager : MonoBehaviour {
 
     private void Awake()
     {
-        jewels = (JewelObjects)transform.FindChild("Jewels").GetComponent<JewelObjects>();
+        jewels = transform.FindChild("Jewels").GetComponent<JewelObjects>();
         collectedScore = 0;
 
         itemsPoolDictionary = new Dictionary<int, ObjectPooler>();
@@ -173,7 +173,7 @@ public class LevelManager : MonoBehaviour {
         itemsPool = new ObjectPooler[goItemsPool.Length];
         for (int i = 0; i < goItemsPool.Length; i++)
         {
-            itemsPool[i] = (ObjectPooler)goItemsPool[i].GetComponent<ObjectPooler>();
+            itemsPool[i] = goItemsPool[i].GetComponent<ObjectPooler>();
         }
         
     }
@@ -249,17 +249,17 @@ public class LevelManager : MonoBehaviour {
         // With checkHit, this rerolls until it draws an id that forms no run at (x,y,z). It needs
         // itemsList to be non-empty and to hold at least one id that does not hit there, or the
         // loop never ends.
-        int num = UnityEngine.Random.Range(0, itemsList.Count);
+        int itemIndex = UnityEngine.Random.Range(0, itemsList.Count);
         if (checkHit)
         {
-            while (CheckItemHit(itemsList[num], x, y, z))
+            while (CheckItemHit(itemsList[itemIndex], x, y, z))
             {
-                num = UnityEngine.Random.Range(0, itemsList.Count);
+                itemIndex = UnityEngine.Random.Range(0, itemsList.Count);
             }
         }
         // CreateNewItem reads lastId right after this call to record the spawned id in levelData,
         // so lastId must be set before returning.
-        lastId = itemsList[num];
+        lastId = itemsList[itemIndex];
         return itemsPoolDictionary[lastId].GetPooledObject();
     }
 
@@ -426,11 +426,11 @@ public class LevelManager : MonoBehaviour {
         threeStar = loader.GetXmlInteger(levelDoc, "//level/stars/three");
 
         // Valószínűségi kövek inicializálása az adott szinten
-        string path1 = "//level/items";
-        XmlNode node1 = levelDoc.SelectSingleNode((path1));
-        if (node1 != null)
+        string itemsPath = "//level/items";
+        XmlNode itemsNode = levelDoc.SelectSingleNode(itemsPath);
+        if (itemsNode != null)
         {
-            string[] items = node1.InnerText.Split(new char[] { ',' });
+            string[] items = itemsNode.InnerText.Split(new char[] { ',' });
             itemsCount = items.Length;
             for (int i = 0; i < itemsCount; i++)
             {
@@ -442,7 +442,7 @@ public class LevelManager : MonoBehaviour {
                     if (jewels.Items.ContainsKey(id))
                     {
                         itemsList.Add(id);
-                        ObjectPooler op = (ObjectPooler)goItemsPool[i].GetComponent<ObjectPooler>();
+                        ObjectPooler op = goItemsPool[i].GetComponent<ObjectPooler>();
                         
                         itemsPoolDictionary.Add(id, op);
                         // Each item pool is initialised with 25 objects of that jewel's prefab.
@@ -708,8 +708,8 @@ public class LevelManager : MonoBehaviour {
         Collider[] objs2 = Physics.OverlapSphere(pos2, 0.1f, lmJewelery);
         if (objs1.Length > 0 && objs2.Length > 0)
         {
-            swapJewel1 = (Jewel)objs1[0].transform.GetComponent<Jewel>();
-            swapJewel2 = (Jewel)objs2[0].transform.GetComponent<Jewel>();
+            swapJewel1 = objs1[0].transform.GetComponent<Jewel>();
+            swapJewel2 = objs2[0].transform.GetComponent<Jewel>();
 
             if (swapJewel1 != null && swapJewel2 != null)
             {
@@ -876,19 +876,19 @@ public class LevelManager : MonoBehaviour {
             }
             success = true;
 
-            foreach (KeyValuePair<int, GameObject> go in finishedDictionary)
+            foreach (KeyValuePair<int, GameObject> entry in finishedDictionary)
             {
 
-                Jewel jewel = go.Value.GetComponent<Jewel>();
+                Jewel jewel = entry.Value.GetComponent<Jewel>();
                 if (jewel != null)
                 {
                     GameObject goParticle = opSuccessParticlePool.GetPooledObject();
-                    goParticle.transform.position = go.Value.transform.position;
+                    goParticle.transform.position = entry.Value.transform.position;
                     goParticle.SetActive(true);
 
                     // Matched cells become Empty rather than None. UpdateGrid fills only Empty
                     // cells.
-                    levelData[go.Key] = (int)ItemId.Empty;
+                    levelData[entry.Key] = (int)ItemId.Empty;
                     
                     // Only target ids have an entry here. The collected count keeps rising past
                     // the required amount.

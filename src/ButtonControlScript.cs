@@ -26,7 +26,7 @@ public class ButtonControlScript : MonoBehaviour {
 	Vector3 scrollPos;
 	float lastDeltaTime;
 	Vector2 lastDeltaPos;
-	float t2;
+	float releaseTime;
 	float velocity;
 	int direction;
 	
@@ -66,12 +66,12 @@ public class ButtonControlScript : MonoBehaviour {
 	void CalcVelocity()
 	{
 		scrollAutomatic = true;
-		t2 = Time.time;
+		releaseTime = Time.time;
 		lastDeltaPos.x = 0;
 		
 		if(lastDeltaTime!=0)
 		{
-		velocity = ((float) direction * lastDeltaPos.magnitude / (float) lastDeltaTime)/100f;
+		velocity = (direction * lastDeltaPos.magnitude / lastDeltaTime)/100f;
 		
 		if(Mathf.Abs(velocity)<2)
 		{
@@ -283,7 +283,7 @@ public class ButtonControlScript : MonoBehaviour {
 			if(Mathf.Abs(velocity)>0)
 			{
 				
-				float t = (Time.time - t2)/scrollDuration;
+				float t = (Time.time - releaseTime)/scrollDuration;
 				float vel = Mathf.Lerp(velocity,0,t);
 				
 				

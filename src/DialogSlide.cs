@@ -36,7 +36,7 @@ public class DialogSlide : MonoBehaviour
 	public float backgroundAlpha = 1;
 	public float backgroundFadingSpeed = 2;
 	bool bgFadingIn = false;
-	bool bgFadionOut = false;
+	bool bgFadingOut = false;
 
 	SpriteRenderer srBackground;
 	Color bgColor;
@@ -77,7 +77,7 @@ public class DialogSlide : MonoBehaviour
 		{
 			CheckDirection();
 
-			bgFadionOut = false;
+			bgFadingOut = false;
 			goObjToMove.transform.localPosition = startPos;
 				
 			// Example: with overAmount 0.4 and stepDecrease 0.1, the swings overshoot by about
@@ -133,11 +133,11 @@ public class DialogSlide : MonoBehaviour
 			if(goBackground != null)
 			{
 				srBackground = goBackground.GetComponent<SpriteRenderer>();
-				bgFadionOut = true;
+				bgFadingOut = true;
 			}
 			else 
 			{
-				bgFadionOut = false;
+				bgFadingOut = false;
 			}
 		}
 
@@ -223,7 +223,7 @@ public class DialogSlide : MonoBehaviour
 				bgFadingIn = false;
 			}
 		}
-		if(bgFadionOut)
+		if(bgFadingOut)
 		{
 			bgColor = srBackground.color;
 			// A Lerp toward 0 only approaches it, so the fade counts as finished below 0.05.
@@ -234,7 +234,7 @@ public class DialogSlide : MonoBehaviour
 			}
 			else 
 			{
-				bgFadionOut = false;
+				bgFadingOut = false;
 
 				if(this.goMsgReceiver != null)
 				{

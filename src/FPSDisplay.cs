@@ -28,12 +28,12 @@ public class FPSDisplay : MonoBehaviour
 	void DisplayFPS()
 	{
 		// Rounded up, so 59.2 shows as 60. The text is only rebuilt when the integer changes.
-		int FPS = (int) Mathf.Ceil(global::FPS.fps);
-		if(_oldFPS != FPS)
+		int newFPS = (int) Mathf.Ceil(FPS.fps);
+		if(_oldFPS != newFPS)
 		{
-			_oldFPS = FPS;
+			_oldFPS = newFPS;
 			
-			tmFPS.text = FPS.ToString();
+			tmFPS.text = newFPS.ToString();
 		}
 	}
 }

@@ -324,8 +324,8 @@ public class GUIBase : MonoBehaviour {
 			break;
 		case "TutorialNewNextBtn":
 			
-			GameObject go2 = GetDialog(GUISettings.DialogId.Tutorial);
-			go2.GetComponent<TutorialNew>().NextStep();
+			GameObject goTutorial = GetDialog(GUISettings.DialogId.Tutorial);
+			goTutorial.GetComponent<TutorialNew>().NextStep();
 			break;	
 		case "TutorialNewExitBtn":			
 			CloseDialog(GUISettings.DialogId.Tutorial);
@@ -541,7 +541,7 @@ public class GUIBase : MonoBehaviour {
 			foreach (Transform tr in trButtons) {
 				localPos = tr.localPosition;
 				// Every GUI button gets a fixed z of 16, away from the dialog depths.
-				localPos.z = 16f;
+				localPos.z = GUISettings.GUIButtonsZ;
 				tr.localPosition = localPos;
 			}
 		}

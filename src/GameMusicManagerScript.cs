@@ -6,19 +6,19 @@ public class GameMusicManagerScript : MonoBehaviour {
 
     void Awake()
     {
-        GameObject GameMusic;
+        GameObject goGameMusic;
 
-        GameMusic = GameObject.Find("GameMusic");
-        if(GameMusic != null)
+        goGameMusic = GameObject.Find("GameMusic");
+        if(goGameMusic != null)
         {
             // Compares clips by name, so a track shared by consecutive scenes keeps playing
             // instead of restarting.
-            if(GameMusic.audio.clip == null || GameMusic.audio.clip.name != NewMusic.name)
+            if(goGameMusic.audio.clip == null || goGameMusic.audio.clip.name != NewMusic.name)
             {
-                var GameMusicScript = GameMusic.GetComponent<GameMusicScript>();
-                if(GameMusicScript != null)
+                var musicScript = goGameMusic.GetComponent<GameMusicScript>();
+                if(musicScript != null)
                 {
-                    GameMusicScript.ChangeAudioTrack(NewMusic);
+                    musicScript.ChangeAudioTrack(NewMusic);
                 }
             }
         }

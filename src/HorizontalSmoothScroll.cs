@@ -32,7 +32,7 @@ public class HorizontalSmoothScroll : MonoBehaviour
 	public float scrollDuration = 0.5f;
 
 	float velocity;
-	float t2;
+	float releaseTime;
 
 	Vector2 lastDeltaPos;
 	float lastDeltaTime;
@@ -99,8 +99,8 @@ public class HorizontalSmoothScroll : MonoBehaviour
 					goFrameGroup.transform.position = tPos;
 				}
 
-				// A finger moving left gives 1. Line 876 subtracts velocity, so the strip keeps
-				// moving the way it was dragged.
+				// A finger moving left gives 1. The coasting in Update subtracts velocity, so the strip
+				// keeps moving the way it was dragged.
 				if (touch.deltaPosition.x < 0)
 				{
 					direction = 1;
@@ -171,7 +171,7 @@ public class HorizontalSmoothScroll : MonoBehaviour
 				{
 					// elapsed is the time since release divided by scrollDuration. Lerp clamps it
 					// at 1, so damping never goes below zero.
-					float elapsed = (Time.time - t2)/scrollDuration;
+					float elapsed = (Time.time - releaseTime)/scrollDuration;
 					float damping = Mathf.Lerp(velocity, 0, elapsed);
 					
 					currentUIPos.x -= damping * Time.deltaTime;
@@ -201,7 +201,7 @@ public class HorizontalSmoothScroll : MonoBehaviour
 	
 	private void CalcVelocity()
 	{
-		t2 = Time.time;
+		releaseTime = Time.time;
 		// Only horizontal finger motion contributes to the fling.
 		lastDeltaPos.y = 0;
 		

@@ -86,7 +86,7 @@ public class MouseOrbitInfiniteRotateZoom : MonoBehaviour
 				// check if overlap a Gui  object
 				
 				Vector3 wp = uiCamera.ScreenToWorldPoint(touchZero.position);
-        		Collider2D hit = Physics2D.OverlapPoint(wp, (int) ignoreLayers);
+        		Collider2D hit = Physics2D.OverlapPoint(wp, ignoreLayers);
 				
 				if(hit != null)
 				{

@@ -20,7 +20,7 @@ public class BuyAdFreeDlg : MonoBehaviour {
 
 	private TextMesh tmNote;
 	private string progressTxt;
-	private float runnningTimer;
+	private float runningTimer;
 	private float progressTimer;
  	
 	private int state;
@@ -41,7 +41,7 @@ public class BuyAdFreeDlg : MonoBehaviour {
 		goProcessing.SetActive(true);
 		goContinueBtn.SetActive(false);
 		goAdFreeIcon.SetActive(false);
-		runnningTimer = 0;
+		runningTimer = 0;
 		progressTimer = 0;
 		goConnecting.SetActive(true);
 		state = (int)States.getprices;	
@@ -68,7 +68,7 @@ public class BuyAdFreeDlg : MonoBehaviour {
 	/// </summary>
 	void Update () {
 		if(state==(int)States.getprices){
-			runnningTimer += Time.deltaTime;
+			runningTimer += Time.deltaTime;
 			progressTimer += Time.deltaTime;
 			// Adds one dot per second and cycles through "", ".", "..", "..." before wrapping back
 			// to none.
@@ -81,7 +81,7 @@ public class BuyAdFreeDlg : MonoBehaviour {
 				tmNote.text = "Connecting"+progressTxt;
 			}
 
-			if(runnningTimer>connectingTimeout){
+			if(runningTimer>connectingTimeout){
 				state = (int)States.idle;	
 				goConnecting.SetActive(false);
 				tmNote.text = "Unable to connect internet.\nPlease try again";

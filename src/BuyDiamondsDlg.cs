@@ -17,7 +17,7 @@ public class BuyDiamondsDlg : MonoBehaviour {
 	public AudioClip acSuccess;
 	public GameObject goPrevPurchaseNote;
 
-	private float runnningTimer;
+	private float runningTimer;
 	private int state;
 	private string progressTxt;
 	private float progressTimer;
@@ -43,7 +43,7 @@ public class BuyDiamondsDlg : MonoBehaviour {
 		goProcessing.SetActive(true);
 		goContinueBtn.SetActive(false);
 		goDiamondIcon.SetActive(false);
-		runnningTimer = 0;
+		runningTimer = 0;
 		progressTimer = 0;
 		goConnecting.SetActive(true);
 		state = (int)States.getprices;	
@@ -66,7 +66,7 @@ public class BuyDiamondsDlg : MonoBehaviour {
 	/// </summary>
 	void Update () {
 		if(state==(int)States.getprices){
-			runnningTimer += Time.deltaTime;
+			runningTimer += Time.deltaTime;
 			progressTimer += Time.deltaTime;
 			if(progressTimer>1.0f){
 				progressTimer = 0;
@@ -77,7 +77,7 @@ public class BuyDiamondsDlg : MonoBehaviour {
 				tmNote.text = "Connecting"+progressTxt;
 			}
 
-			if(runnningTimer>connectingTimeout){
+			if(runningTimer>connectingTimeout){
 				state = (int)States.idle;	
 				goConnecting.SetActive(false);
 				tmNote.text = "Unable to connect internet.\nPlease try again";

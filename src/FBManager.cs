@@ -7,8 +7,8 @@ using System.Collections.Generic;
 public class FBManager : MonoBehaviour 
 {
 	static bool IsUserInfoLoaded = false;
-	static bool IsFrindsInfoLoaded = false;
-	static bool IsAuntifivated = false;
+	static bool IsFriendsInfoLoaded = false;
+	static bool isAuthenticated = false;
 
 	static FBDlg fbDlg;
 
@@ -51,7 +51,7 @@ public class FBManager : MonoBehaviour
 
 	public static bool IsAuthenticated()
 	{
-		return IsAuntifivated;
+		return isAuthenticated;
 	}
 
 	public  static void Connect(GameObject dlg)
@@ -64,7 +64,7 @@ public class FBManager : MonoBehaviour
 		fbDlg.SetState(FBDlg.state.Connecting);
 
 		// A login is only started when not already authenticated; else the dialog shows success.
-		if(!IsAuntifivated) 
+		if(!isAuthenticated) 
 		{
 			SPFacebook.instance.Login("email,publish_actions");
 			SA_StatusBar.text = "Log in...";
@@ -84,7 +84,7 @@ public class FBManager : MonoBehaviour
 		fbDlg.SetState(FBDlg.state.Disconnected);
 
 		IsUserInfoLoaded = false;
-		IsAuntifivated = false;
+		isAuthenticated = false;
 
 		SPFacebook.instance.Logout();
 	}
@@ -92,7 +92,7 @@ public class FBManager : MonoBehaviour
 
 	public static void SubmitScore(int totalScore)
 	{
-		if(IsAuntifivated)
+		if(isAuthenticated)
 		{
 			SPFacebook.instance.SubmitScore(totalScore);
 		}
@@ -104,7 +104,7 @@ public class FBManager : MonoBehaviour
 	/// </summary>
 	public static void LoadAppScores(GameObject topListPool)
 	{
-		if(IsAuntifivated)
+		if(isAuthenticated)
 		{
 			goTopListPool = topListPool;
 			opTopListPool = goTopListPool.GetComponent<ObjectPooler>();
@@ -157,7 +157,7 @@ public class FBManager : MonoBehaviour
 			friend.LoadProfileImage(FacebookProfileImageSize.square);
 		}
 
-		IsFrindsInfoLoaded = true;
+		IsFriendsInfoLoaded = true;
 	}
 
 	void OnInit() 
@@ -185,7 +185,7 @@ public class FBManager : MonoBehaviour
 
 		Debug.Log("FBManager OnAuth()");
 
-		IsAuntifivated = true;
+		isAuthenticated = true;
 	}
 
 	void OnAuthFailed() 
@@ -197,7 +197,7 @@ public class FBManager : MonoBehaviour
 
 		Debug.Log("FBManager OnAuthFailed()");
 
-		IsAuntifivated = false;
+		isAuthenticated = false;
 	}
 
 	/*
@@ -235,7 +235,7 @@ public class FBManager : MonoBehaviour
 		FB_APIResult result = e.data as FB_APIResult;
 		if(result.IsSucceeded) 
 		{
-			string TopList = "Top List:\n";
+			string topListLog = "Top List:\n";
 			int iCounter = 0;
 
 			Vector3 v;
@@ -248,7 +248,7 @@ public class FBManager : MonoBehaviour
 				
 				// Rows are stacked 0.4 apart starting at y 0.7: rank 1 at 0.7, rank 2 at 0.3, rank
 				// 3 at -0.1.
-				v.y = (0.7f) - (float)(iCounter) * (0.4f);
+				v.y = (0.7f) - iCounter * (0.4f);
 				v.x = 0;
 				v.z = 0;
 				go.transform.localPosition = v;
@@ -260,14 +260,14 @@ public class FBManager : MonoBehaviour
 				// Rank is the enumeration order of appScores. Nothing here sorts it.
 				item.SetRank(iCounter + 1);
 
-				TopList += "Name: " + pair.Value.UserName 
+				topListLog += "Name: " + pair.Value.UserName 
 					+  ", id: " + pair.Value.UserId
 						+  ", score: " + pair.Value.value.ToString() + "\n" ;
 
 				iCounter++;
 			}
 
-			Debug.Log(TopList);	
+			Debug.Log(topListLog);	
 			
 			
 			string s = "Loaded " + SPFacebook.instance.appScores.Count + " scores results\n";

@@ -11,7 +11,7 @@ public class GameManager {
 	private const string PrefsFileName = "gameprefs.dat";
 	
 	// Seconds between two interstitials
-	private const float AdInterval = 120f;
+	public const float AdInterval = 120f;
 	
 	private static GameManager instance;
 	

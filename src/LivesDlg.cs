@@ -12,7 +12,7 @@ public class LivesDlg : MonoBehaviour
 	private GameObject goLivesPlusBtn;
 	
 	private int liveCount = 0;
-	private int prevleveCount = 0;
+	private int prevLiveCount = 0;
 	
 	private double livesTimer;
 	private float liveSeconds;
@@ -43,10 +43,10 @@ public class LivesDlg : MonoBehaviour
 		
 		tmLivesCount.text = liveCount.ToString();
 		
-		prevleveCount = liveCount;
+		prevLiveCount = liveCount;
 		
 		// At 5 lives or more the plus button is hidden.
-		if(liveCount >= 5)
+		if(liveCount >= PlayerData.MaxLives)
 		{
 			goLivesPlusBtn.SetActive(false);
 		}
@@ -67,9 +67,9 @@ public class LivesDlg : MonoBehaviour
 		{
 			tmLivesStatus.text = GameManager.Instance.gamePrefs.Player.GetLivesStatus(out liveCount);
 			// A rise in lives plays the add particle; any change refreshes the whole panel.
-			if(prevleveCount != liveCount)
+			if(prevLiveCount != liveCount)
 			{
-				if(prevleveCount < liveCount)
+				if(prevLiveCount < liveCount)
 				{
 					goLiveAdd.SetActive(true);
 				}

@@ -41,9 +41,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 				// Find returns only active objects, so MenuButton is not found once it is hidden,
 				// as it is when going back to step 0.
-				GameObject mrButton = GameObject.Find("MenuButton");
-				if(mrButton != null)
-					mrButton.SetActive(false);
+				GameObject menuButton = GameObject.Find("MenuButton");
+				if(menuButton != null)
+					menuButton.SetActive(false);
 				MelbeVik.AdManager.HideBanner();
 				goCurrentStep = transform.FindChild("Step0").gameObject;
 				break;

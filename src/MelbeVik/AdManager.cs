@@ -7,7 +7,7 @@ public class AdManager : MonoBehaviour {
 	
 		 static float adWaitTimer = 0;
 		void Awake(){
-		GameManager.Instance.adStartTime = Time.time-120;
+		GameManager.Instance.adStartTime = Time.time-GameManager.AdInterval;
 		DontDestroyOnLoad(this.gameObject);
 		}
 	

@@ -499,7 +499,7 @@ public class LevelManager : MonoBehaviour {
                 for (int ci = 0; ci < colCount; ci++)
                 {
                     string path = "//level/row" + ri.ToString() + "/col" + ci.ToString();
-                    XmlNode node = levelDoc.SelectSingleNode((path));
+                    XmlNode node = levelDoc.SelectSingleNode(path);
 
                     if (node != null)
                     {
